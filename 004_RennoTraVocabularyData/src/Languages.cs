@@ -78,7 +78,7 @@ namespace	RennoTra.VocabularyData
 		/// their source's.
 		/// </summary>
 		public override int GetHashCode()
-		{	if ( this.HashCode < 0 )
+		{	if ( this.HashCode == -1 )
 			{	return base.GetHashCode();
 			}
 			return this.HashCode;

@@ -42,10 +42,10 @@ namespace	RennoTra.VocabularyData
 		}
 
 		/// <summary>
-		/// Negative HashCode means "not a clone"; the object's own hash is used then.
+		/// HashCode -1 means "not a clone"; the object's own hash (negative too under Mono) is used then.
 		/// </summary>
 		public override int GetHashCode()
-		{	if ( this.HashCode < 0 )
+		{	if ( this.HashCode == -1 )
 			{	return base.GetHashCode();
 			}
 			return this.HashCode;
@@ -176,7 +176,7 @@ namespace	RennoTra.VocabularyData
 		}
 
 		public override int GetHashCode()
-		{	if ( this.HashCode < 0 )
+		{	if ( this.HashCode == -1 )
 			{	return base.GetHashCode();
 			}
 			return this.HashCode;

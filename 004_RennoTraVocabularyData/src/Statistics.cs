@@ -523,11 +523,11 @@ namespace	RennoTra.VocabularyData
 		{	bool _loaded= false;
 			string _statfilepath= string.Empty;
 			switch ( place )
-			{	case StatPlaces.Profile:
+			{	case StatPlaces.UserProfile:
 						_statfilepath= System.Environment.GetFolderPath ( Environment.SpecialFolder.LocalApplicationData ) + 
 						               @"\RennoTra\" + @"\" + @"RennoTra.stat";
 						break;
-				case StatPlaces.Application:
+				case StatPlaces.ProgramProfile:
 						// Per-user files under the working folder are named domain.user, so users
 						// on one machine stay apart.
 						_statfilepath= System.Environment.CurrentDirectory + @"\Profiles\" + @"\" + 
@@ -666,11 +666,11 @@ namespace	RennoTra.VocabularyData
 		{	string			_statfilepath= string.Empty;
 			DirectoryInfo	_statfolder= null;
 			switch ( place )
-			{	case StatPlaces.Profile:
+			{	case StatPlaces.UserProfile:
 						_statfolder= new DirectoryInfo ( System.Environment.GetFolderPath ( Environment.SpecialFolder.LocalApplicationData ) + 
 						                                 @"\RennoTra" );
 						break;
-				case StatPlaces.Application:
+				case StatPlaces.ProgramProfile:
 						_statfolder= new DirectoryInfo ( System.Environment.CurrentDirectory + @"\Profiles\" + @"\" + 
 						                                 System.Environment.UserDomainName + @"." + 
 						                                 System.Environment.UserName );
@@ -696,11 +696,11 @@ namespace	RennoTra.VocabularyData
 		{	string			_logfilepath= string.Empty;
 			DirectoryInfo	_logfolder= null;
 			switch ( place )
-			{	case StatPlaces.Profile:
+			{	case StatPlaces.UserProfile:
 						_logfolder= new DirectoryInfo ( System.Environment.GetFolderPath ( Environment.SpecialFolder.LocalApplicationData ) + 
 						                                 @"\RennoTra" );
 						break;
-				case StatPlaces.Application:
+				case StatPlaces.ProgramProfile:
 						_logfolder= new DirectoryInfo ( System.Environment.CurrentDirectory + @"\Profiles\" + @"\" + 
 						                                 System.Environment.UserDomainName + @"." + 
 						                                 System.Environment.UserName );

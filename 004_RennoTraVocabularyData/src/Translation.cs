@@ -131,7 +131,7 @@ namespace RennoTra.VocabularyData
 		private int HashCode = -1;
 		public override int GetHashCode()
 		{
-			if (HashCode < 0)
+			if (HashCode == -1)
 				return base.GetHashCode();
 			return HashCode;
 		}

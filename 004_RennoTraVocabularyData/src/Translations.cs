@@ -79,7 +79,7 @@ namespace RennoTra.VocabularyData
 
 		public override int GetHashCode()
 		{
-			if (HashCode < 0)
+			if (HashCode == -1)
 				return base.GetHashCode();
 			return HashCode;
 		}

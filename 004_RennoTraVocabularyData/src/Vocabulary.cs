@@ -6,7 +6,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 namespace RennoTra.VocabularyData
 {
-	public enum StatPlaces {Profile, Application}
+	public enum StatPlaces {UserProfile, ProgramProfile}
 	public enum TranslationDirections {Direct, Inverse}
 	[Serializable]
 	public class Vocabulary

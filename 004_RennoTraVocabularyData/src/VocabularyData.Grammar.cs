@@ -145,7 +145,7 @@ namespace RennoTra.VocabularyData
 
 		public override int GetHashCode()
 		{
-			return HashCode < 0 ? base.GetHashCode() : HashCode;
+			return HashCode == -1 ? base.GetHashCode() : HashCode;
 		}
 
 		/// <summary>
