@@ -185,25 +185,30 @@ namespace RennoTra.Tests
 		}
 	}
 
-	public class StatisticsTests : IDisposable
+	/// <summary>Points LocalApplicationData (data/) and the working folder (app/) at a new temporary folder.</summary>
+	public class TempHome : IDisposable
 	{
-		private readonly string home = Path.Combine(Path.GetTempPath(), "rt-home-" + Guid.NewGuid().ToString("N"));
+		protected readonly string home = Path.Combine(Path.GetTempPath(), "rt-home-" + Guid.NewGuid().ToString("N"));
 		private readonly string oldData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
 		private readonly string oldDir = Environment.CurrentDirectory;
 
-		public StatisticsTests()
+		public TempHome()
 		{
 			Directory.CreateDirectory(Path.Combine(home, "app"));
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
 			Environment.CurrentDirectory = Path.Combine(home, "app");
 		}
 
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			Environment.CurrentDirectory = oldDir;
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldData);
 			Directory.Delete(home, true);
 		}
+	}
+
+	public class StatisticsTests : TempHome
+	{
 
 		[Fact]
 		public void AggregateItemsAreSummedAndRemovedFromTheTotals()

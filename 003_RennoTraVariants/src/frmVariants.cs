@@ -74,7 +74,7 @@ namespace RennoTra.Variants
 			}
 			// Controls.Add returns the new index, which is used to fetch the control back for the
 			// host.
-			m_Inst.InsertControl(1, m_Addin.Controls[m_Addin.Controls.Add(new AddinControl(AddinControlPlace.ViewContainer, AddinControlStyle.MenuItem, this.StatLogChk))]);
+			m_Inst.InsertControl(1, m_Addin.Controls[m_Addin.Controls.Add(new AddinControl(AddinControlPlace.MainMenu_View, AddinControlStyle.MenuItem, this.StatLogChk))]);
 		}
 
 		private void StatLogChk_Click(object sender, System.EventArgs e)

@@ -175,11 +175,11 @@ namespace RennoTra.VocabularyEditor
 
 				// appends controls to add-in controls list and
 				// show them in embeded place.
-				ctrl = new AddinControl(AddinControlPlace.AppFileMenu, AddinControlStyle.CommandBarItem, this.propsMenu);
+				ctrl = new AddinControl(AddinControlPlace.MainMenu_File, AddinControlStyle.MenuItem, this.propsMenu);
 				index = this.m_Addin.Controls.Add(ctrl);
 				m_Inst.InsertControl(4, m_Addin.Controls[index]);
 
-				ctrl = new AddinControl(AddinControlPlace.AppFileMenu, AddinControlStyle.CommandBarSeparator, new CommandBarItem(CommandBarItemStyle.Separator));
+				ctrl = new AddinControl(AddinControlPlace.MainMenu_File, AddinControlStyle.MenuSeparator, new CommandBarItem(CommandBarItemStyle.Separator));
 				index = this.m_Addin.Controls.Add(ctrl);
 				m_Inst.InsertControl(4, m_Addin.Controls[index]);
 			}
@@ -223,31 +223,31 @@ namespace RennoTra.VocabularyEditor
 
 				// appends controls to add-in controls list and
 				// show them in embeded place.
-				ctrl = new AddinControl(AddinControlPlace.AppEditMenu, AddinControlStyle.CommandBarItem, this.portionMenu);
+				ctrl = new AddinControl(AddinControlPlace.MainMenu_Edit, AddinControlStyle.MenuItem, this.portionMenu);
 				index = this.m_Addin.Controls.Add(ctrl);
 				m_Inst.InsertControl(0, m_Addin.Controls[index]);
 
-				ctrl = new AddinControl(AddinControlPlace.AppEditMenu, AddinControlStyle.CommandBarSeparator, new CommandBarItem(CommandBarItemStyle.Separator));
+				ctrl = new AddinControl(AddinControlPlace.MainMenu_Edit, AddinControlStyle.MenuSeparator, new CommandBarItem(CommandBarItemStyle.Separator));
 				index = this.m_Addin.Controls.Add(ctrl);
 				m_Inst.InsertControl(0, m_Addin.Controls[index]);
 
-				ctrl = new AddinControl(AddinControlPlace.AppEditMenu, AddinControlStyle.CommandBarItem, this.clearstatMenu);
+				ctrl = new AddinControl(AddinControlPlace.MainMenu_Edit, AddinControlStyle.MenuItem, this.clearstatMenu);
 				index = this.m_Addin.Controls.Add(ctrl);
 				m_Inst.InsertControl(0, m_Addin.Controls[index]);
 
-				ctrl = new AddinControl(AddinControlPlace.AppEditMenu, AddinControlStyle.CommandBarSeparator, new CommandBarItem(CommandBarItemStyle.Separator));
+				ctrl = new AddinControl(AddinControlPlace.MainMenu_Edit, AddinControlStyle.MenuSeparator, new CommandBarItem(CommandBarItemStyle.Separator));
 				index = this.m_Addin.Controls.Add(ctrl);
 				m_Inst.InsertControl(0, m_Addin.Controls[index]);
 
-				ctrl = new AddinControl(AddinControlPlace.AppEditMenu, AddinControlStyle.CommandBarItem, this.deleteMenu);
+				ctrl = new AddinControl(AddinControlPlace.MainMenu_Edit, AddinControlStyle.MenuItem, this.deleteMenu);
 				index = this.m_Addin.Controls.Add(ctrl);
 				m_Inst.InsertControl(0, m_Addin.Controls[index]);
 
-				ctrl = new AddinControl(AddinControlPlace.AppEditMenu, AddinControlStyle.CommandBarItem, this.updateMenu);
+				ctrl = new AddinControl(AddinControlPlace.MainMenu_Edit, AddinControlStyle.MenuItem, this.updateMenu);
 				index = this.m_Addin.Controls.Add(ctrl);
 				m_Inst.InsertControl(0, m_Addin.Controls[index]);
 
-				ctrl = new AddinControl(AddinControlPlace.AppEditMenu, AddinControlStyle.CommandBarItem, this.addMenu);
+				ctrl = new AddinControl(AddinControlPlace.MainMenu_Edit, AddinControlStyle.MenuItem, this.addMenu);
 				index = this.m_Addin.Controls.Add(ctrl);
 				m_Inst.InsertControl(0, m_Addin.Controls[index]);
 			}
@@ -356,11 +356,11 @@ namespace RennoTra.VocabularyEditor
 				AddinControl ctrl;
 
 				// adding controls
-				ctrl = new AddinControl(AddinControlPlace.AppViewMenu, AddinControlStyle.CommandBarCheckbox, this.veditorCheckbox);
+				ctrl = new AddinControl(AddinControlPlace.MainMenu_Toolbars, AddinControlStyle.CheckBoxMenuItem, this.veditorCheckbox);
 				index = this.m_Addin.Controls.Add(ctrl);
 				this.m_Inst.AddControl(m_Addin.Controls[index]);
 
-				ctrl = new AddinControl(AddinControlPlace.AppView, AddinControlStyle.CommandBarCheckbox, this.fastgoCheckbox);
+				ctrl = new AddinControl(AddinControlPlace.MainMenu_View, AddinControlStyle.CheckBoxMenuItem, this.fastgoCheckbox);
 				index = this.m_Addin.Controls.Add(ctrl);
 				m_Inst.InsertControl(1, m_Addin.Controls[index]);
 
@@ -370,7 +370,7 @@ namespace RennoTra.VocabularyEditor
 					toolBar.Visible			=	false;
 
 
-				ctrl = new AddinControl(AddinControlPlace.AppToolbar, AddinControlStyle.CommandBarControl, this.toolBar);
+				ctrl = new AddinControl(AddinControlPlace.CommandBarManagerBand, AddinControlStyle.CommandBarControl, this.toolBar);
 				index = this.m_Addin.Controls.Add(ctrl);
 				this.m_Inst.AddControl(m_Addin.Controls[index]);
 			}
