@@ -344,10 +344,10 @@ namespace RennoTra {
 			chkDirection = new CommandBarItem[3];
 
 			this.commandBarManager = new ReBar();
-			this.menuBar = new CommandBar(CommandBarStyle.MenuBar);
-			this.addinsToolbar = new CommandBar(CommandBarStyle.Toolbar);
+			this.menuBar = new CommandBar(CommandBarStyle.Menu);
+			this.addinsToolbar = new CommandBar(CommandBarStyle.ToolBar);
 			this.addinsToolbar.Visible = false;
-			this.generalToolbar = new CommandBar(CommandBarStyle.Toolbar);
+			this.generalToolbar = new CommandBar(CommandBarStyle.ToolBar);
 			this.generalToolbar.Visible = false;
 
 			this.fileMenu = new CommandBarItem("&File");

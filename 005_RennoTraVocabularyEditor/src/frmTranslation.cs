@@ -654,7 +654,7 @@ namespace RennoTra.VocabularyEditor
 			//
 			// Toolbar
 			//
-			tbrPhrases = new CommandBar(CommandBarStyle.htOfficeXP);
+			tbrPhrases = new CommandBar(CommandBarStyle.ToolBar);
 			//
 			// Don't forget to specify object that will hande menus synchronization
 			//
