@@ -378,7 +378,7 @@ namespace RennoTra.Variants
 						this.m_Portion = m_Cards.Portion;
 						break;
 					case "AutomaticPortionCreate":
-						if (this.m_Cards.Portion.GetCards(TranslationDirections.ToNative).Count == 0)
+						if (this.m_Cards.Portion.GetCards(TranslationDirections.Direct).Count == 0)
 							m_Cards.Portion = m_Cards.CreatePortion(m_Inst.ActiveLanguage, 
 								this.m_Stat, PCount, this.m_PassPoints);
 						this.m_Portion = m_Cards.Portion;
@@ -393,7 +393,7 @@ namespace RennoTra.Variants
 
 			// Outside manual mode, an empty portion here means everything is memorized. In manual
 			// mode, GetTestVariants reports it instead.
-			if ((this.m_Portion.GetCards(TranslationDirections.ToNative).Count == 0) && (m_Config.GetSettingValue("PortionCreating", "AutomaticPortionCreate") != "ManualPortionCreate"))
+			if ((this.m_Portion.GetCards(TranslationDirections.Direct).Count == 0) && (m_Config.GetSettingValue("PortionCreating", "AutomaticPortionCreate") != "ManualPortionCreate"))
 			{
 				ShowPracticeSummary("You are Memorized all Cards for " + m_Inst.ActiveLanguage.Name + " language in this Vocabulary!", false);
 				return;
@@ -458,7 +458,7 @@ namespace RennoTra.Variants
 
 				return;
 			}
-			if (this.m_Portion.GetCards(TranslationDirections.ToNative).Count == 0)
+			if (this.m_Portion.GetCards(TranslationDirections.Direct).Count == 0)
 			{
 				switch (this.m_Config.GetSettingValue("PortionCreating", "AutomaticPortionCreate"))
 				{
@@ -500,10 +500,10 @@ namespace RennoTra.Variants
 			switch (testingDirection)
 			{
 				case "Direct":
-					m_PTest = m_Cards.GetTestingVariants(this.m_Portion, TranslationDirections.ToNative, m_VCount);
+					m_PTest = m_Cards.GetTestingVariants(this.m_Portion, TranslationDirections.Direct, m_VCount);
 					break;
 				case "Inverse":
-					m_PTest = m_Cards.GetTestingVariants(this.m_Portion, TranslationDirections.ToForeign, m_VCount);
+					m_PTest = m_Cards.GetTestingVariants(this.m_Portion, TranslationDirections.Inverse, m_VCount);
 					break;
 				case "Both":
 					// rand.Next(2) gives 0 or 1 cast to TranslationDirections, so those two values
@@ -555,11 +555,11 @@ namespace RennoTra.Variants
 			TranslationDirections ansdir;
 			// Points are the card's Bonus sum minus its Penalty sum. Three bonuses of 6 and one
 			// penalty of 4 give 14.
-			if (testingWordDirection == TranslationDirections.ToNative)
+			if (testingWordDirection == TranslationDirections.Direct)
 			{
 				this.lblWord.Font = this.cFont;
 				font = this.tFont;
-				ansdir = TranslationDirections.ToForeign;
+				ansdir = TranslationDirections.Inverse;
 
 				if (this.m_Stat[this.m_Inst.ActiveLanguage, m_PTest[curTestWord]] != null)
 					points = this.m_Stat[this.m_Inst.ActiveLanguage, m_PTest[curTestWord]].Sum("Testing", "Bonus") -
@@ -569,7 +569,7 @@ namespace RennoTra.Variants
 			{
 				this.lblWord.Font = this.tFont;
 				font = this.cFont;
-				ansdir = TranslationDirections.ToNative;
+				ansdir = TranslationDirections.Direct;
 				
 				if (this.m_Stat[this.m_Inst.ActiveVocabulary.NativeLanguage, m_PTest[curTestWord]] != null)
 					points = this.m_Stat[this.m_Inst.ActiveVocabulary.NativeLanguage, m_PTest[curTestWord]].Sum("Testing", "Bonus") -
@@ -641,11 +641,11 @@ namespace RennoTra.Variants
 							rb.Tag = this.m_PTest.IndexOf(card);
 							this.pnlVariants.Controls.Add(rb);
 
-							// A transcription is shown only for single-translation ToForeign
-							// cards. It is looked up as a ToNative card with the same text.
-							if ((m_PTest[(int)rb.Tag].Direction == TranslationDirections.ToForeign) && (m_PTest[(int)rb.Tag].Translations.Count == 1))
+							// A transcription is shown only for single-translation Inverse
+							// cards. It is looked up as a Direct card with the same text.
+							if ((m_PTest[(int)rb.Tag].Direction == TranslationDirections.Inverse) && (m_PTest[(int)rb.Tag].Translations.Count == 1))
 							{
-								int pos = this.m_Cards.GetCard(rb.Text, TranslationDirections.ToNative);
+								int pos = this.m_Cards.GetCard(rb.Text, TranslationDirections.Direct);
 								if (pos >= 0)
 								{
 									if (m_Cards[pos].Transcription.Length > 0)
@@ -750,9 +750,9 @@ namespace RennoTra.Variants
 						this.pnlVariants.Controls.Add(chk);
 						// Unlike AllTranslations, the transcription is looked up whatever the
 						// translation count.
-						if (m_PTest[(int)chk.Tag].Direction == TranslationDirections.ToForeign)
+						if (m_PTest[(int)chk.Tag].Direction == TranslationDirections.Inverse)
 						{
-							int pos = this.m_Cards.GetCard(chk.Text, TranslationDirections.ToNative);
+							int pos = this.m_Cards.GetCard(chk.Text, TranslationDirections.Direct);
 							if (pos >= 0)
 							{
 								if (m_Cards[pos].Transcription.Length > 0)
@@ -786,7 +786,7 @@ namespace RennoTra.Variants
 
 			stLog.TextLogReset();
 			stLog.AddTextLog("Show Card:", FontStyle.Underline);
-			if (testingWordDirection == TranslationDirections.ToNative)
+			if (testingWordDirection == TranslationDirections.Direct)
 				stLog.AddTextLog(" " + m_PTest[curTestWord].Word, cFont);
 			else
 				stLog.AddTextLog(" " + m_PTest[curTestWord].Word, tFont);
@@ -795,7 +795,7 @@ namespace RennoTra.Variants
 			string[] vars = ((string)stNewCardItem.Values["Answer Variants"]).Split(';');
 			Font varFont = null;
 			// Answers are in the opposite language from the word, hence the swapped font.
-			if (testingWordDirection == TranslationDirections.ToForeign)
+			if (testingWordDirection == TranslationDirections.Inverse)
 				varFont = cFont;
 			else
 				varFont = tFont;
@@ -1335,7 +1335,7 @@ namespace RennoTra.Variants
 							{
 								rightCards.Add(this.m_PTest[position]);
 
-								if (testingWordDirection == TranslationDirections.ToForeign)
+								if (testingWordDirection == TranslationDirections.Inverse)
 								{
 									// The bonus goes to the question card and to each translation,
 									// taken as a card in the opposite direction. The reverse pair
@@ -1346,7 +1346,7 @@ namespace RennoTra.Variants
 										this.m_Stat[usedLanguage, this.m_PTest[position]].Sum("Testing", "Penalty");
 
 									foreach (Translation tr in this.m_PTest[position].Translations)
-										this.m_Stat.Add(usedLanguage, TranslationDirections.ToNative, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_Bonus));
+										this.m_Stat.Add(usedLanguage, TranslationDirections.Direct, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_Bonus));
 
 									font = cFont;
 								}
@@ -1357,7 +1357,7 @@ namespace RennoTra.Variants
 										this.m_Stat[usedLanguage, this.m_PTest[position]].Sum("Testing", "Penalty");
 
 									foreach (Translation tr in this.m_PTest[position].Translations)
-										this.m_Stat.Add(usedLanguage, TranslationDirections.ToForeign, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_Bonus));
+										this.m_Stat.Add(usedLanguage, TranslationDirections.Inverse, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_Bonus));
 
 									font = tFont;
 								}
@@ -1376,10 +1376,10 @@ namespace RennoTra.Variants
 								{
 									Card memCard = this.m_PTest[position];
 									TranslationDirections memCardDir;
-									if (memCard.Direction == TranslationDirections.ToNative)
-										memCardDir = TranslationDirections.ToForeign;
+									if (memCard.Direction == TranslationDirections.Direct)
+										memCardDir = TranslationDirections.Inverse;
 									else
-										memCardDir = TranslationDirections.ToNative;
+										memCardDir = TranslationDirections.Direct;
 									foreach (Translation tr in memCard.Translations)
 									{
 										int tPos = this.m_Cards.Portion.GetCard(new Card(memCardDir, tr.Text));
@@ -1406,7 +1406,7 @@ namespace RennoTra.Variants
 								rightCards.Add(this.m_PTest[rightAns]);
 								rightCards.Add(this.m_PTest[position]);
 
-								if (testingWordDirection == TranslationDirections.ToForeign)
+								if (testingWordDirection == TranslationDirections.Inverse)
 								{
 									//	The testing word
 									this.m_Stat.Add(usedLanguage, this.m_PTest[rightAns]).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
@@ -1414,7 +1414,7 @@ namespace RennoTra.Variants
 										this.m_Stat[usedLanguage, this.m_PTest[rightAns]].Sum("Testing", "Penalty");
 
 									foreach (Translation tr in this.m_PTest[rightAns].Translations)
-										this.m_Stat.Add(usedLanguage, TranslationDirections.ToNative, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
+										this.m_Stat.Add(usedLanguage, TranslationDirections.Direct, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
 									//	The random word
 									font = cFont;
 								}
@@ -1426,7 +1426,7 @@ namespace RennoTra.Variants
 										this.m_Stat[usedLanguage, this.m_PTest[rightAns]].Sum("Testing", "Penalty");
 
 									foreach (Translation tr in this.m_PTest[rightAns].Translations)
-										this.m_Stat.Add(usedLanguage, TranslationDirections.ToForeign, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
+										this.m_Stat.Add(usedLanguage, TranslationDirections.Inverse, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
 									//	The random word
 									font = tFont;
 								}
@@ -1481,12 +1481,12 @@ namespace RennoTra.Variants
 										points1 = this.m_Stat[usedLanguage, this.m_PTest[position]].Sum("Testing", "Bonus") -
 											this.m_Stat[usedLanguage, this.m_PTest[position]].Sum("Testing", "Penalty");
 
-										if (testingWordDirection == TranslationDirections.ToNative)
+										if (testingWordDirection == TranslationDirections.Direct)
 											foreach (Translation tr in this.m_PTest[position].Translations)
-												this.m_Stat.Add(usedLanguage, TranslationDirections.ToForeign, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
+												this.m_Stat.Add(usedLanguage, TranslationDirections.Inverse, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
 										else
 											foreach (Translation tr in this.m_PTest[position].Translations)
-												this.m_Stat.Add(usedLanguage, TranslationDirections.ToNative, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
+												this.m_Stat.Add(usedLanguage, TranslationDirections.Direct, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
 									}
 									//	Original borrowed cards
 									stLog.AddTextLog(this.m_PTest[position].Word, this.lblWord.Font);
@@ -1622,13 +1622,13 @@ namespace RennoTra.Variants
 						this.pnlVariants.Controls.Add(lblTmp);
 
 						//	Wrong answers
-						if (testingWordDirection == TranslationDirections.ToForeign)
+						if (testingWordDirection == TranslationDirections.Inverse)
 						{
 							this.m_Stat.Add(usedLanguage, this.m_PTest[rightAns]).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
 							points = this.m_Stat[usedLanguage, this.m_PTest[rightAns]].Sum("Testing", "Bonus") -
 								this.m_Stat[usedLanguage, this.m_PTest[rightAns]].Sum("Testing", "Penalty");
 
-							this.m_Stat.Add(usedLanguage, TranslationDirections.ToNative, chk.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
+							this.m_Stat.Add(usedLanguage, TranslationDirections.Direct, chk.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
 
 							font = cFont;
 						}
@@ -1638,7 +1638,7 @@ namespace RennoTra.Variants
 							points = this.m_Stat[usedLanguage, this.m_PTest[rightAns]].Sum("Testing", "Bonus") -
 								this.m_Stat[usedLanguage, this.m_PTest[rightAns]].Sum("Testing", "Penalty");
 
-							this.m_Stat.Add(usedLanguage, TranslationDirections.ToForeign, chk.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
+							this.m_Stat.Add(usedLanguage, TranslationDirections.Inverse, chk.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
 
 							font = tFont;
 						}
@@ -1691,12 +1691,12 @@ namespace RennoTra.Variants
 								int points1 = this.m_Stat[usedLanguage, this.m_PTest[pos]].Sum("Testing", "Bonus") -
 									this.m_Stat[usedLanguage, this.m_PTest[pos]].Sum("Testing", "Penalty");
 
-								if (testingWordDirection == TranslationDirections.ToNative)
+								if (testingWordDirection == TranslationDirections.Direct)
 									foreach (Translation tr in this.m_PTest[pos].Translations)
-										this.m_Stat.Add(usedLanguage, TranslationDirections.ToForeign, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
+										this.m_Stat.Add(usedLanguage, TranslationDirections.Inverse, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
 								else
 									foreach (Translation tr in this.m_PTest[pos].Translations)
-										this.m_Stat.Add(usedLanguage, TranslationDirections.ToNative, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
+										this.m_Stat.Add(usedLanguage, TranslationDirections.Direct, tr.Text).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
 							}
 
 							stLog.AddTextLog(this.m_PTest[pos].Word, this.lblWord.Font);
@@ -1752,14 +1752,14 @@ namespace RennoTra.Variants
 				if (rightAnswer)
 				{
 					StatItem stItem = new StatItem();
-					if (testingWordDirection == TranslationDirections.ToForeign)
+					if (testingWordDirection == TranslationDirections.Inverse)
 					{
 						this.m_Stat.Add(usedLanguage, this.m_PTest[rightAns]).Add(new StatItem("Testing", true, "Bonus", this.m_Bonus));
 						points = this.m_Stat[usedLanguage, this.m_PTest[rightAns]].Sum("Testing", "Bonus") -
 							this.m_Stat[usedLanguage, this.m_PTest[rightAns]].Sum("Testing", "Penalty");
 
 						foreach (Translation tr in this.m_PTest[rightAns].Translations)
-							this.m_Stat.Add(usedLanguage, TranslationDirections.ToNative, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_Bonus));
+							this.m_Stat.Add(usedLanguage, TranslationDirections.Direct, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_Bonus));
 
 						font = cFont;
 					}
@@ -1770,7 +1770,7 @@ namespace RennoTra.Variants
 							this.m_Stat[usedLanguage, this.m_PTest[rightAns]].Sum("Testing", "Penalty");
 
 						foreach (Translation tr in this.m_PTest[rightAns].Translations)
-							this.m_Stat.Add(usedLanguage, TranslationDirections.ToForeign, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_Bonus));
+							this.m_Stat.Add(usedLanguage, TranslationDirections.Inverse, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_Bonus));
 
 						font = tFont;
 					}
@@ -1795,10 +1795,10 @@ namespace RennoTra.Variants
 					{
 						Card memCard = this.m_PTest[rightAns];
 						TranslationDirections memCardDir;
-						if (memCard.Direction == TranslationDirections.ToNative)
-							memCardDir = TranslationDirections.ToForeign;
+						if (memCard.Direction == TranslationDirections.Direct)
+							memCardDir = TranslationDirections.Inverse;
 						else
-							memCardDir = TranslationDirections.ToNative;
+							memCardDir = TranslationDirections.Direct;
 						foreach (Translation tr in memCard.Translations)
 						{
 							int pos = this.m_Cards.Portion.GetCard(new Card(memCardDir, tr.Text));
@@ -1889,14 +1889,14 @@ namespace RennoTra.Variants
 			Card mCard = m_PTest[(int)this.lblWord.Tag];
 			Language mLang = m_Inst.ActiveLanguage;
 
-			if (mCard.Direction == TranslationDirections.ToForeign)
+			if (mCard.Direction == TranslationDirections.Inverse)
 			{
 				this.m_Stat.Add(mLang, mCard).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
 				foreach (Translation tr in mCard.Translations)
 				{
-					this.m_Stat.Add(mLang, TranslationDirections.ToNative, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
+					this.m_Stat.Add(mLang, TranslationDirections.Direct, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
 
-					int pos = this.m_Cards.Portion.GetCard(new Card(TranslationDirections.ToNative, tr.Text));
+					int pos = this.m_Cards.Portion.GetCard(new Card(TranslationDirections.Direct, tr.Text));
 					if (pos >= 0)
 						m_Cards.Portion.RemoveAt(pos);
 				}
@@ -1906,9 +1906,9 @@ namespace RennoTra.Variants
 				this.m_Stat.Add(mLang, mCard).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
 				foreach (Translation tr in mCard.Translations)
 				{
-					this.m_Stat.Add(mLang, TranslationDirections.ToForeign, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
+					this.m_Stat.Add(mLang, TranslationDirections.Inverse, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
 
-					int pos = this.m_Cards.Portion.GetCard(new Card(TranslationDirections.ToForeign, tr.Text));
+					int pos = this.m_Cards.Portion.GetCard(new Card(TranslationDirections.Inverse, tr.Text));
 					if (pos >= 0)
 						m_Cards.Portion.RemoveAt(pos);
 				}

@@ -125,6 +125,13 @@ namespace	RennoTra.VocabularyData
 		}
 
 		/// <summary>
+		/// Clearing the items (a card's statistics cleared in the editor) drops their totals too.
+		/// </summary>
+		protected override void OnClear()
+		{	this.m_Sums.Clear();
+		}
+
+		/// <summary>
 		/// Returns 0 when no aggregate int has been added for this pair. Example: two aggregate
 		/// "Test" items with "Right"=2 and 3 give Sum("Test","Right") = 5.
 		/// </summary>

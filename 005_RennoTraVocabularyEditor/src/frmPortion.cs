@@ -130,8 +130,8 @@ namespace RennoTra.VocabularyEditor
         return;
 
       btnAutoCreate.Enabled = true;
-      m_Cards = m_Inst.ActiveLanguage.Cards.GetCards(TranslationDirections.Forward);
-      m_Portion = m_Inst.ActiveLanguage.Cards.Portion.GetCards(TranslationDirections.Forward);
+      m_Cards = m_Inst.ActiveLanguage.Cards.GetCards(TranslationDirections.Direct);
+      m_Portion = m_Inst.ActiveLanguage.Cards.Portion.GetCards(TranslationDirections.Direct);
       cFont = m_Inst.ActiveLanguage.Font;
       tFont = m_Inst.ActiveVocabulary.NativeLanguage.Font;
       // Custom fonts apply only when vocabulary fonts are turned off. A bad family, size or style
@@ -272,9 +272,9 @@ namespace RennoTra.VocabularyEditor
       }
 
       StatItems stats;
-      // Reverse cards have their statistics kept under the native language, so the lookup key
+      // Inverse cards have their statistics kept under the native language, so the lookup key
       // depends on the direction.
-      if (card.Direction == TranslationDirections.Forward)
+      if (card.Direction == TranslationDirections.Direct)
         stats = m_Inst.LogStatistics[m_Inst.ActiveLanguage, card];
       else
         stats = m_Inst.LogStatistics[m_Inst.ActiveVocabulary.NativeLanguage, card];
@@ -287,7 +287,7 @@ namespace RennoTra.VocabularyEditor
       // Needed so the per-column fonts below take effect. Otherwise every sub-item uses the row
       // font.
       item.UseItemStyleForSubItems = false;
-      if (card.Direction == TranslationDirections.Forward)
+      if (card.Direction == TranslationDirections.Direct)
       {
         item.SubItems[0].Font = cFont;
         item.SubItems[1].Font = tFont;
@@ -320,7 +320,7 @@ namespace RennoTra.VocabularyEditor
 
         foreach (Translation t in c.Translations)
         {
-          Card reverseCard = new Card(TranslationDirections.Reverse, t.Text);
+          Card reverseCard = new Card(TranslationDirections.Inverse, t.Text);
           if (portion.GetCard(reverseCard) < 0)
           {
             int cardIndex = cards.GetCard(reverseCard);
@@ -1070,7 +1070,7 @@ namespace RennoTra.VocabularyEditor
         float x = 0;
 
 
-        if (c.Direction == TranslationDirections.Forward)
+        if (c.Direction == TranslationDirections.Direct)
         {
           fnt1 = cFont;
           fnt2 = tFont;
@@ -1206,7 +1206,7 @@ namespace RennoTra.VocabularyEditor
         {
           lsvCards.FocusedItem.Focused = false;
         }
-        int index = m_Cards.GetCard(txtFindCard.Text, TranslationDirections.Forward);
+        int index = m_Cards.GetCard(txtFindCard.Text, TranslationDirections.Direct);
         if (index < lsvCards.Items.Count && index >= 0)
         {
           lsvCards.Items[index].Selected = true;
@@ -1262,8 +1262,8 @@ namespace RennoTra.VocabularyEditor
     {
       // Replaces both working lists with fresh copies from the vocabulary. LoadCards then strips
       // the new portion cards and the passed cards from m_Cards again.
-      m_Portion = m_Inst.ActiveLanguage.Cards.CreatePortion(m_Inst.ActiveLanguage, m_Inst.LogStatistics, m_PortionCount, m_PassPoints).GetCards(TranslationDirections.Forward);
-      m_Cards = m_Inst.ActiveLanguage.Cards.GetCards(TranslationDirections.Forward);
+      m_Portion = m_Inst.ActiveLanguage.Cards.CreatePortion(m_Inst.ActiveLanguage, m_Inst.LogStatistics, m_PortionCount, m_PassPoints).GetCards(TranslationDirections.Direct);
+      m_Cards = m_Inst.ActiveLanguage.Cards.GetCards(TranslationDirections.Direct);
       LoadCards();
       LoadPortion();
     }

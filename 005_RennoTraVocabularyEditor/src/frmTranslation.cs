@@ -152,7 +152,7 @@ namespace RennoTra.VocabularyEditor
 			tbrTr.Font = trFont;
 			// Host-to-add-in translations are typed in the native language, so they take the
 			// translations font. The other direction takes the card font.
-			if (m_Direction == TranslationDirections.coHostToAddin)
+			if (m_Direction == TranslationDirections.Direct)
 				txtTranslation.Font = tFont;
 			else
 				txtTranslation.Font = cFont;
@@ -164,7 +164,7 @@ namespace RennoTra.VocabularyEditor
 			//
 			// Adjust the form for transcription setting
 			//
-			if (m_Direction == TranslationDirections.coHostToAddin)
+			if (m_Direction == TranslationDirections.Direct)
 			{
 				gbTranscr.Visible = false;
 				
@@ -716,7 +716,7 @@ namespace RennoTra.VocabularyEditor
 			txtTranslation.Text=m_Transl.Text;
 			// Transcription is shown and edited only in the add-in-to-host direction, matching the
 			// group hidden in the constructor.
-			if (m_Direction == TranslationDirections.coAddinToHost)
+			if (m_Direction == TranslationDirections.Inverse)
 			{
 				// Append active language to the text
 				if (m_Inst.ActiveLanguage.Name.Length>0)
@@ -994,10 +994,10 @@ namespace RennoTra.VocabularyEditor
 				Language curLanguage = null;
 				switch (m_Direction)
 				{
-					case TranslationDirections.coHostToAddin:
+					case TranslationDirections.Direct:
 						curLanguage = AddinManager.MainInstance.ActiveVocabulary.NativeLanguage;
 						break;
-					case TranslationDirections.coAddinToHost:
+					case TranslationDirections.Inverse:
 						curLanguage = AddinManager.MainInstance.ActiveLanguage;
 						break;
 				}
