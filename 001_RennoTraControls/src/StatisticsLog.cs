@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace RennoTra.Controls
@@ -21,6 +23,31 @@ namespace RennoTra.Controls
         private int memorizedVariants;
         private Font logFont;
         private Color logColor;
+
+        /// <summary>
+        /// Mono's text layout notes fonts with kerning in a static table and may add the same font
+        /// twice while it lays out a line of mixed fonts again, which throws from a resize. The
+        /// table is swapped for one that takes a repeated font quietly.
+        /// </summary>
+        static StatisticsLog()
+        {
+            Type line = typeof(TextBoxBase).Assembly.GetType("System.Windows.Forms.Line");
+            FieldInfo fonts = line == null ? null : line.GetField("kerning_fonts", BindingFlags.Static | BindingFlags.NonPublic);
+            if (fonts != null && fonts.GetValue(null) is Hashtable)
+            {
+                fonts.SetValue(null, new RepeatTolerantTable((Hashtable)fonts.GetValue(null)));
+            }
+        }
+
+        private class RepeatTolerantTable : Hashtable
+        {
+            public RepeatTolerantTable(IDictionary entries) : base(entries) { }
+
+            public override void Add(object key, object value)
+            {
+                this[key] = value;
+            }
+        }
 
         public StatisticsLog()
         {

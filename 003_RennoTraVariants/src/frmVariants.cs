@@ -231,6 +231,9 @@ namespace RennoTra.Variants
 				}
 					#endregion
 
+					#region RUN_TEST_MODE
+				case	"RUN_TEST_MODE"	:
+					#endregion
 					#region LANGUAGE_CHANGED
 				case	"LANGUAGE_CHANGED"	:
 				{

@@ -1,0 +1,109 @@
+using System;
+using System.Windows.Forms;
+
+using RennoTra.AddinInterface;
+
+[assembly: RennoTraAddin(typeof(RennoTra.Variants.VariantsAddin))]
+
+namespace RennoTra.Variants
+{
+	/// <summary>
+	/// The Variants add-in: the multiple-choice practice (frmVariants) embedded in the manager,
+	/// with an item in the Add-ins menu and a button on the add-ins toolbar that show it. It
+	/// supports the manager's testing mode.
+	/// </summary>
+	public class VariantsAddin : IAddin
+	{
+		private AddinControls	m_Controls = new AddinControls();
+		private frmVariants		m_Form;
+
+		public string Name
+		{
+			get { return "Variants"; }
+		}
+
+		public AddinControls Controls
+		{
+			get { return m_Controls; }
+		}
+
+		public bool IsAttached
+		{
+			get { return m_Form != null; }
+		}
+
+		public void Attach()
+		{
+			if (m_Form != null)
+				return;
+			IAddinCommunicate inst = AddinManager.MainInstance;
+			m_Form = new frmVariants(true);
+			inst.AddControl(m_Controls[m_Controls.Add(new AddinControl(AddinControlPlace.MainMenu_Window, AddinControlStyle.MenuItem, m_Form))]);
+
+			AddinControl ctrl = new AddinControl(AddinControlPlace.MainMenu_Tools, AddinControlStyle.MenuItem, null);
+			ctrl.Text = Name;
+			ctrl.Image = (System.Drawing.Image)m_Form.PreProcessMessage(new AddinMessage("GET_SMALL_ICON")).ObjectRef;
+			ctrl.Click = new EventHandler(Show_Click);
+			inst.AddControl(m_Controls[m_Controls.Add(ctrl)]);
+
+			ctrl = new AddinControl(AddinControlPlace.AddinsToolbar, AddinControlStyle.MenuItem, null);
+			ctrl.Text = Name;
+			ctrl.Image = (System.Drawing.Image)m_Form.PreProcessMessage(new AddinMessage("GET_MIDL_ICON")).ObjectRef;
+			ctrl.Click = new EventHandler(Show_Click);
+			inst.AddControl(m_Controls[m_Controls.Add(ctrl)]);
+		}
+
+		/// <summary>Takes every control the add-in placed out of the manager and closes the practice.</summary>
+		public void Detach()
+		{
+			if (m_Form == null)
+				return;
+			foreach (AddinControl ctrl in m_Controls)
+				AddinManager.MainInstance.RemoveControl(ctrl);
+			m_Controls.Clear();
+			m_Form.Dispose();
+			m_Form = null;
+		}
+
+		public void ProcessMessage(AddinMessage message)
+		{
+			if (m_Form == null)
+				return;
+			switch (message.ID)
+			{
+				case "ShowMainForm":
+					m_Form.Show();
+					m_Form.BringToFront();
+					AddinManager.MainInstance.StatusBar.Panels[0].Text = m_Form.Text;
+					break;
+				case "HideMainForm":
+					m_Form.Hide();
+					break;
+				case "GET_VISIBLE_STATE":
+					if (m_Form.Visible)
+						message.Body = "VISIBLE";
+					break;
+				case "RUN_TEST_MODE":
+					if (message.Body == "IsSupportTestingMode")
+					{
+						message.Body = "OK";
+						break;
+					}
+					// Shows the practice, then the form starts a new one.
+					Show_Click(null, null);
+					m_Form.PreProcessMessage(message);
+					break;
+				default:
+					m_Form.PreProcessMessage(message);
+					break;
+			}
+		}
+
+		private void Show_Click(object sender, EventArgs e)
+		{
+			AddinMessage msg = new AddinMessage("SHOW_AS_SINGLE_FORM", (object)m_Form);
+			msg.Addin = this;
+			AddinManager.MainInstance.RaiseMessage(msg);
+		}
+	}
+}
