@@ -58,6 +58,10 @@ namespace RennoTra.Variants
 		{
 			if (m_Form == null)
 				return;
+			// Hidden and no longer embedded first, so the form keeps its state and does not look
+			// for the manager's window once it has left it.
+			m_Form.Hide();
+			m_Form.PreProcessMessage(new AddinMessage("SHOW_AS_SINGLE_FORM"));
 			foreach (AddinControl ctrl in m_Controls)
 				AddinManager.MainInstance.RemoveControl(ctrl);
 			m_Controls.Clear();

@@ -65,6 +65,8 @@ namespace RennoTra.VocabularyEditor
 		{
 			if (m_Form == null)
 				return;
+			// Hidden first, so the form keeps its state and leaves its parent unseen.
+			m_Form.Hide();
 			foreach (AddinControl ctrl in m_Controls)
 				AddinManager.MainInstance.RemoveControl(ctrl);
 			m_Controls.Clear();

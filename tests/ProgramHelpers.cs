@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using RennoTra.AddinInterface;
+using RennoTra.Controls;
+using Xunit;
+
+namespace RennoTra.Tests
+{
+	/// <summary>
+	/// The manager started as the program starts it, in a temporary home whose working folder holds
+	/// the built add-ins in Addins/. Settings given to Start are stored before it starts.
+	/// </summary>
+	public class ManagerHome : TempHome
+	{
+		public frmManager Manager;
+
+		public frmManager Start(params string[] settings)
+		{
+			Configuration config = new Configuration();
+			config.LoadSettings(ConfigPlace.UserProfile);
+			for (int i = 0; i < settings.Length; i += 2)
+				config.SetSettingValue(settings[i], settings[i + 1]);
+			config.SaveSettings(ConfigPlace.UserProfile);
+			string built = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "bin", "Addins");
+			Directory.CreateDirectory(Path.Combine(home, "app", "Addins"));
+			foreach (string dll in Directory.GetFiles(built, "*.dll"))
+				File.Copy(dll, Path.Combine(home, "app", "Addins", Path.GetFileName(dll)));
+			Manager = new frmManager();
+			Manager.Show();
+			Application.DoEvents();
+			return Manager;
+		}
+
+		public IAddin Addin(string name)
+		{
+			return AddinManager.Addins.Cast<IAddin>().Single(a => a.Name == name);
+		}
+
+		/// <summary>A setting as the manager holds it now.</summary>
+		public string Setting(string name)
+		{
+			return Manager.Config.GetSettingValue(name, null);
+		}
+
+		public override void Dispose()
+		{
+			foreach (IAddin addin in AddinManager.Addins)
+				addin.Detach();
+			AddinManager.Addins.Clear();
+			if (Manager != null)
+				Manager.Dispose();
+			base.Dispose();
+		}
+	}
+
+	public static class UI
+	{
+		private static string Plain(string text) { return (text ?? "").Replace("&", "").Replace("...", ""); }
+
+		/// <summary>The item reached through the texts, from the top items of the command bars under root.</summary>
+		public static CommandBarItem Item(Control root, params string[] path)
+		{
+			foreach (CommandBar bar in All<CommandBar>(root))
+			{
+				CommandBarItemCollection items = bar.Items;
+				CommandBarItem found = null;
+				foreach (string text in path)
+				{
+					found = items.Cast<CommandBarItem>().FirstOrDefault(i => Plain(i.Text) == text);
+					if (found == null)
+						break;
+					items = found.Items;
+				}
+				if (found != null)
+					return found;
+			}
+			throw new InvalidOperationException("No item " + string.Join(" > ", path));
+		}
+
+		public static void Click(Control root, params string[] path)
+		{
+			Item(root, path).PerformClick();
+			Application.DoEvents();
+		}
+
+		public static IEnumerable<T> All<T>(Control root) where T : Control
+		{
+			foreach (Control child in root.Controls)
+			{
+				if (child is T)
+					yield return (T)child;
+				foreach (T inner in All<T>(child))
+					yield return inner;
+			}
+		}
+
+		public static T Find<T>(Control root, string name) where T : Control
+		{
+			return All<T>(root).First(c => c.Name == name);
+		}
+
+		public static Button Button(Control root, string text)
+		{
+			return All<Button>(root).First(b => Plain(b.Text) == text);
+		}
+
+		/// <summary>
+		/// Runs act while each modal dialog it opens, in turn, is handed to the next handler (run
+		/// inside that dialog's own loop); a dialog beyond the handlers is cancelled.
+		/// </summary>
+		public static void Dialogs(Action act, params Action<Form>[] handlers)
+		{
+			HashSet<Form> seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+			int next = 0;
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+				{
+					if (seen.Contains(form) || !form.Visible || !form.Modal)
+						continue;
+					seen.Add(form);
+					Action<Form> handler = next < handlers.Length ? handlers[next] : f => f.DialogResult = DialogResult.Cancel;
+					next++;
+					form.BeginInvoke((Action)(() => handler(form)));
+					break;
+				}
+			};
+			timer.Start();
+			try
+			{
+				act();
+				Application.DoEvents();
+			}
+			finally
+			{
+				timer.Dispose();
+			}
+			Assert.Equal(handlers.Length, next);
+		}
+
+		/// <summary>A handler that closes a message box (or any dialog) with the given answer, keeping its text.</summary>
+		public static Action<Form> Answer(DialogResult result, List<string> texts = null)
+		{
+			return form =>
+			{
+				if (texts != null)
+					texts.Add(form.Text + ": " + string.Join(" ", All<Control>(form).Select(c => c.Text)));
+				form.DialogResult = result;
+			};
+		}
+	}
+}
