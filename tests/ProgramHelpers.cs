@@ -17,6 +17,21 @@ namespace RennoTra.Tests
 	{
 		public frmManager Manager;
 
+		/// <summary>
+		/// The folder the file dialogs show: Mono's dialogs open in the folder its settings (read
+		/// once a run) name last, so it is named there before the first dialog and kept for the run.
+		/// </summary>
+		public static readonly string DialogFolder = Path.Combine(Path.GetTempPath(), "rt-dialogs-" + Guid.NewGuid().ToString("N"));
+
+		static ManagerHome()
+		{
+			Directory.CreateDirectory(DialogFolder);
+			string mono = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono");
+			Directory.CreateDirectory(mono);
+			File.WriteAllText(Path.Combine(mono, "mwf_config"), "<MWFConfig><FileDialog><value name=\"LastFolder\" type=\"string\">"
+				+ DialogFolder + "</value></FileDialog></MWFConfig>");
+		}
+
 		public frmManager Start(params string[] settings)
 		{
 			Configuration config = new Configuration();
@@ -143,13 +158,23 @@ namespace RennoTra.Tests
 			Assert.Equal(handlers.Length, next);
 		}
 
-		/// <summary>A handler that closes a message box (or any dialog) with the given answer, keeping its text.</summary>
-		public static Action<Form> Answer(DialogResult result, List<string> texts = null)
+		/// <summary>A handler that enters a file name of ManagerHome.DialogFolder in a file dialog and accepts it.</summary>
+		public static Action<Form> FileName(string path)
 		{
 			return form =>
 			{
-				if (texts != null)
-					texts.Add(form.Text + ": " + string.Join(" ", All<Control>(form).Select(c => c.Text)));
+				All<ComboBox>(form).First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = Path.GetFileName(path);
+				All<Button>(form).First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
+			};
+		}
+
+		/// <summary>A handler that closes a message box (or any dialog) with the given answer, keeping its caption.</summary>
+		public static Action<Form> Answer(DialogResult result, List<string> captions = null)
+		{
+			return form =>
+			{
+				if (captions != null)
+					captions.Add(form.Text);
 				form.DialogResult = result;
 			};
 		}
