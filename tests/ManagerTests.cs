@@ -137,5 +137,134 @@ namespace RennoTra.Tests
 			Assert.Equal("10", Setting("TestInterval"));
 			Assert.Equal("No", Setting("MinimizeToTray"));
 		}
+
+		private string LogFolder { get { return Path.Combine(home, "data", "RennoTra"); } }
+
+		[Fact]
+		public void ClearStatisticsAndClearLogsEmptyWhatTheyName()
+		{
+			frmManager manager = Start();
+			Listener listener = new Listener();
+			AddinManager.Addins.Add(listener);
+			manager.LogStatistics.Add(new Language("English"), TranslationDirections.Direct, "cat");
+			UI.Dialogs(() => UI.Click(manager, "Tools", "Clear All Statistics"), UI.Answer(DialogResult.Yes));
+			Assert.Equal(0, manager.LogStatistics.Count);
+			Assert.Contains("STATISTICS_CLEARED", listener.Heard);
+
+			Directory.CreateDirectory(LogFolder);
+			string today = DateTime.Now.ToString("yyyyMMddHHmmss") + ".log";
+			foreach (string name in new[] { "20200101120000.log", today, "RennoTra.stat" })
+				File.WriteAllText(Path.Combine(LogFolder, name), "<log />");
+			UI.Dialogs(() => UI.Click(manager, "Tools", "Clear Logs"), form =>
+			{
+				UI.Find<RadioButton>(form, "rbOlder").Checked = true;
+				UI.Button(form, "OK").PerformClick();
+			});
+			Assert.Equal(new[] { today }, Directory.GetFiles(LogFolder, "*.log").Select(Path.GetFileName));
+			Assert.True(File.Exists(Path.Combine(LogFolder, "RennoTra.stat")));
+			Assert.Contains("LOG_CLEAR", listener.Heard);
+			UI.Dialogs(() => UI.Click(manager, "Tools", "Clear Logs"), form => UI.Button(form, "OK").PerformClick());
+			Assert.Empty(Directory.GetFiles(LogFolder, "*.log"));
+		}
+
+		[Fact]
+		public void AddinManagerDetachesAnAddinAndStoresItsStartup()
+		{
+			frmManager manager = Start();
+			Assert.True(UI.Item(manager, "Edit").Visible);
+			UI.Dialogs(() => UI.Click(manager, "Addins", "Add-In Manager"), form =>
+			{
+				ListView list = UI.Find<ListView>(form, "lsvAddins");
+				ListViewItem editor = list.Items.Cast<ListViewItem>().Single(i => i.Text == "Vocabulary Editor");
+				editor.Checked = false;
+				editor.Selected = true;
+				UI.Find<CheckBox>(form, "chkStartup").Checked = false;
+				UI.Button(form, "OK").PerformClick();
+			});
+			Assert.False(Addin("Vocabulary Editor").IsAttached);
+			Assert.True(Addin("Variants").IsAttached);
+			Assert.Equal("no", manager.Config.GetSettingValue("Startup", "Vocabulary Editor", "yes"));
+			Assert.False(UI.Item(manager, "Edit").Visible);
+			Assert.DoesNotContain(UI.Item(manager, "Addins").Items.Cast<CommandBarItem>(), i => i.Text == "Vocabulary Editor");
+
+			UI.Dialogs(() => UI.Click(manager, "Addins", "Add-In Manager"), form =>
+			{
+				UI.Find<ListView>(form, "lsvAddins").Items.Cast<ListViewItem>().Single(i => i.Text == "Vocabulary Editor").Checked = true;
+				UI.Button(form, "OK").PerformClick();
+			});
+			Assert.True(Addin("Vocabulary Editor").IsAttached);
+			Assert.True(UI.Item(manager, "Edit").Visible);
+		}
+
+		[Fact]
+		public void AboutSaysUnregisteredAndRegistrationRefusesEveryEntry()
+		{
+			frmManager manager = Start();
+			string about = null;
+			UI.Dialogs(() => UI.Click(manager, "Help", "About MemoPump"), form =>
+			{
+				about = string.Join(" ", UI.All<Label>(form).Select(l => l.Text));
+				form.DialogResult = DialogResult.OK;
+			});
+			Assert.Contains("unregistered", about);
+
+			List<string> said = new List<string>();
+			UI.Dialogs(() => UI.Click(manager, "Help", "Registration"), form =>
+			{
+				UI.Find<TextBox>(form, "txtUserName").Text = "User";
+				UI.Find<TextBox>(form, "txtSerialNo").Text = "1234-5678";
+				UI.Find<TextBox>(form, "txtCode").Text = "ABCD";
+				UI.Button(form, "OK").PerformClick();
+				said.Add(form.Visible ? "still open" : "closed");
+				form.DialogResult = DialogResult.Cancel;
+			}, UI.Answer(DialogResult.OK, said));
+			Assert.Equal(new[] { "Registration", "still open" }, said);
+			Assert.Equal("", Setting("SerialNo"));
+			Assert.NotNull(UI.Item(manager, "Help", "Registration"));
+		}
+
+		[Fact]
+		public void ClosingStoresTheSettingsAndWritesTheLogDeletingOldOnes()
+		{
+			frmManager manager = Start("LastVocabulary", Saved("closing.xml"), "LogFilesDaysCount", "3");
+			UI.Click(manager, "View", "Direct Translation");
+			UI.Click(manager, "View", "Statusbar");
+			Directory.CreateDirectory(LogFolder);
+			File.WriteAllText(Path.Combine(LogFolder, "20200101120000.log"), "<log />");
+			manager.LogStatistics.Stats.Add(new StatItem("Session", true, "Cards", 1));
+			List<string> said = new List<string>();
+			UI.Dialogs(() => manager.Close(), UI.Answer(DialogResult.Cancel, said));
+			Assert.Equal(new[] { "Registration" }, said);
+			Assert.Empty(AddinManager.Addins);
+
+			Configuration stored = new Configuration();
+			stored.LoadSettings(ConfigPlace.UserProfile);
+			Assert.Equal(Path.Combine(DialogFolder, "closing.xml"), stored.GetSettingValue("LastVocabulary", ""));
+			Assert.Equal("Direct", stored.GetSettingValue("TranslationDirection", ""));
+			Assert.Equal("No", stored.GetSettingValue("StatusbarVisible", ""));
+			Assert.NotEqual("", stored.GetSettingValue("frmManager", "Width", ""));
+			string[] logs = Directory.GetFiles(LogFolder, "*.log");
+			Assert.Contains("Session", File.ReadAllText(Assert.Single(logs)));
+			Assert.False(File.Exists(Path.Combine(LogFolder, "RennoTra.stat")));
+		}
+
+		private static object Private(object owner, string name)
+		{
+			return typeof(frmManager).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+		}
+
+		[Fact]
+		public void TrayIconOffersItsMenuWithTheAddinsItemsFirst()
+		{
+			frmManager manager = Start("MinimizeToTray", "Yes", "EnableTestingMode", "Yes");
+			CommandContextMenu tray = (CommandContextMenu)Private(manager, "trayMenu");
+			Assert.Equal(new[] { "Create Portion", "-", "&Open Manager", "-", "&Options...", "-", "E&xit" }, tray.MenuItems.Cast<MenuItem>().Select(m => m.Text));
+			Assert.True(((NotifyIconEx)Private(manager, "mNIcon")).Visible);
+			Assert.True(((System.Timers.Timer)Private(manager, "timer")).Enabled);
+
+			tray.MenuItems[2].PerformClick();
+			Application.DoEvents();
+			Assert.Equal(FormWindowState.Normal, manager.WindowState);
+		}
 }
 }

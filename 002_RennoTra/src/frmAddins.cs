@@ -46,7 +46,7 @@ namespace RennoTra {
 			ShowStartup();
 		}
 
-		private void chkStartup_Click(object sender, EventArgs e) {
+		private void chkStartup_CheckedChanged(object sender, EventArgs e) {
 			if(lsvAddins.SelectedIndices.Count > 0) {
 				int i = lsvAddins.SelectedIndices[0];
 				startup[i] = chkStartup.Checked;
@@ -92,7 +92,7 @@ namespace RennoTra {
 			this.chkStartup.Name = "chkStartup";
 			this.chkStartup.SetBounds(12, 158, 200, 22);
 			this.chkStartup.Text = "Load on &startup";
-			this.chkStartup.Click += new System.EventHandler(this.chkStartup_Click);
+			this.chkStartup.CheckedChanged += new System.EventHandler(this.chkStartup_CheckedChanged);
 			this.btnOk.SetBounds(172, 190, 75, 23);
 			this.btnOk.Text = "OK";
 			this.btnOk.Click += new System.EventHandler(this.btnOk_Click);

@@ -57,7 +57,8 @@ namespace RennoTra.VocabularyEditor
 			ctrl.Text = "Create Portion";
 			ctrl.Image = (System.Drawing.Image)m_Form.PreProcessMessage(new AddinMessage("GET_PORTION_ICON")).ObjectRef;
 			ctrl.Click = new EventHandler(Portion_Click);
-			inst.AddControl(m_Controls[m_Controls.Add(ctrl)]);
+			// Add-ins' items stand above the manager's own, which begin with a separator.
+			inst.InsertControl(0, m_Controls[m_Controls.Add(ctrl)]);
 		}
 
 		/// <summary>Takes every control the add-in placed out of the manager and closes the editor.</summary>
