@@ -124,12 +124,15 @@ namespace RennoTra.Tests
 
 		/// <summary>
 		/// Runs act while each modal dialog it opens, in turn, is handed to the next handler (run
-		/// inside that dialog's own loop); a dialog beyond the handlers is cancelled.
+		/// inside that dialog's own loop); a dialog beyond the handlers, or whose handler fails, is
+		/// cancelled.
 		/// </summary>
 		public static void Dialogs(Action act, params Action<Form>[] handlers)
 		{
 			HashSet<Form> seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+			List<Form> handled = new List<Form>();
 			int next = 0;
+			Exception failure = null;
 			Timer timer = new Timer();
 			timer.Interval = 50;
 			timer.Tick += delegate
@@ -139,9 +142,21 @@ namespace RennoTra.Tests
 					if (seen.Contains(form) || !form.Visible || !form.Modal)
 						continue;
 					seen.Add(form);
+					handled.Add(form);
 					Action<Form> handler = next < handlers.Length ? handlers[next] : f => f.DialogResult = DialogResult.Cancel;
 					next++;
-					form.BeginInvoke((Action)(() => handler(form)));
+					form.BeginInvoke((Action)(() =>
+					{
+						try
+						{
+							handler(form);
+						}
+						catch (Exception e)
+						{
+							failure = failure ?? e;
+							form.DialogResult = DialogResult.Cancel;
+						}
+					}));
 					break;
 				}
 			};
@@ -154,7 +169,15 @@ namespace RennoTra.Tests
 			finally
 			{
 				timer.Dispose();
+				// Mono leaves closed dialogs and message boxes undisposed, and a message box's
+				// finalizer lays out its owner, whose fonts may be finalized already: they are
+				// disposed here, message boxes first.
+				foreach (Form form in handled.Where(f => f.Owner != null).Concat(handled.Where(f => f.Owner == null)).ToArray())
+					if (!form.Visible && !form.IsDisposed)
+						form.Dispose();
 			}
+			if (failure != null)
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
 			Assert.Equal(handlers.Length, next);
 		}
 

@@ -884,17 +884,19 @@ namespace RennoTra.VocabularyEditor
 
       lsvPortion.SelectedItems.Clear();
       int index;
+      // Rows are removed on the way, so each list is walked over a copy and a row's place is
+      // looked up afresh (Mono's ListViewItem.Index goes stale inside BeginUpdate).
       if(!AllCards)
       {
         index = 0;
-        foreach (ListViewItem item in lsvCards.SelectedItems)
+        foreach (ListViewItem item in new System.Collections.ArrayList(lsvCards.SelectedItems))
         {
-          index = m_Portion.Add(m_Cards[item.Index]);
+          index = m_Portion.Add(m_Cards[lsvCards.Items.IndexOf(item)]);
           lsvPortion.Items.Insert(index, CreateListItem(m_Portion[index]));
           lsvPortion.Items[index].Selected = true;
           // The removal position is remembered so that, after the loop, the row that now fills the
           // gap (or the one above it when the end was removed) gets the selection.
-          index = item.Index;
+          index = lsvCards.Items.IndexOf(item);
           m_Cards.RemoveAt(index);
           lsvCards.Items.RemoveAt(index);
         }
@@ -910,14 +912,14 @@ namespace RennoTra.VocabularyEditor
       }
       else
       {
-        foreach (ListViewItem item in lsvCards.Items)
+        foreach (ListViewItem item in new System.Collections.ArrayList(lsvCards.Items))
         {
-          index = m_Portion.Add(m_Cards[item.Index]);
+          index = m_Portion.Add(m_Cards[lsvCards.Items.IndexOf(item)]);
           lsvPortion.Items.Insert(index, CreateListItem(m_Portion[index]));
          
           lsvPortion.Items[index].Selected = true;
-          m_Cards.RemoveAt(item.Index);
-          lsvCards.Items.RemoveAt(item.Index);
+          m_Cards.RemoveAt(lsvCards.Items.IndexOf(item));
+          lsvCards.Items.RemoveAt(lsvCards.Items.IndexOf(item));
         }
         
       }
@@ -961,12 +963,12 @@ namespace RennoTra.VocabularyEditor
       if (!AllCards)
       {
         index = 0;
-        foreach (ListViewItem item in lsvPortion.SelectedItems)
+        foreach (ListViewItem item in new System.Collections.ArrayList(lsvPortion.SelectedItems))
         {
-          index = m_Cards.Add(m_Portion[item.Index]);
+          index = m_Cards.Add(m_Portion[lsvPortion.Items.IndexOf(item)]);
           lsvCards.Items.Insert(index,CreateListItem(m_Cards[index]));
           lsvCards.Items[index].Selected = true;
-          index = item.Index;
+          index = lsvPortion.Items.IndexOf(item);
           m_Portion.RemoveAt(index);
           lsvPortion.Items.RemoveAt(index);
         }
@@ -981,13 +983,13 @@ namespace RennoTra.VocabularyEditor
       }
       else
       {
-        foreach (ListViewItem item in lsvPortion.Items)
+        foreach (ListViewItem item in new System.Collections.ArrayList(lsvPortion.Items))
         {
-          index = m_Cards.Add(m_Portion[item.Index]);
+          index = m_Cards.Add(m_Portion[lsvPortion.Items.IndexOf(item)]);
           lsvCards.Items.Insert(index, CreateListItem(m_Cards[index]));
           lsvCards.Items[index].Selected = true;
-          m_Portion.RemoveAt(item.Index);
-          lsvPortion.Items.RemoveAt(item.Index);
+          m_Portion.RemoveAt(lsvPortion.Items.IndexOf(item));
+          lsvPortion.Items.RemoveAt(lsvPortion.Items.IndexOf(item));
         }
       }
 

@@ -640,8 +640,10 @@ namespace RennoTra.VocabularyEditor
 
 				// store similar translations in array 
 				foreach(RennoTra.VocabularyData.Translation t in card.Translations) {
-					int index = m_Cards.GetCard(t.Text, direction);
-					aTranslations.Add(lsvCards.Items[index]);
+					// Only a row that is that card exactly; in a one-direction list there is none.
+					int index = m_Cards.GetCard(new RennoTra.VocabularyData.Card(direction, t.Text));
+					if(index >= 0)
+						aTranslations.Add(lsvCards.Items[index]);
 				}
 				
 				m_Cards.Remove(card);
