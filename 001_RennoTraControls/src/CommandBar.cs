@@ -48,11 +48,6 @@ namespace RennoTra.Controls
             }
         }
 
-        public CommandBarStyle Style
-        {
-            get { return style; }
-        }
-
         public CommandBarItemCollection Items
         {
             get { return items; }

@@ -177,11 +177,6 @@ namespace RennoTra.Controls
             return List.IndexOf(item);
         }
 
-        public bool Contains(CommandBarItem item)
-        {
-            return List.Contains(item);
-        }
-
         protected override void OnInsertComplete(int index, object value) { OnChanged(); }
         protected override void OnRemoveComplete(int index, object value) { OnChanged(); }
         protected override void OnSetComplete(int index, object oldValue, object newValue) { OnChanged(); }

@@ -82,10 +82,5 @@ namespace RennoTra.AddinInterface
 		{
 			return List.Add( value );
 		}
-
-		public void Remove( AddinControl value )
-		{
-			List.Remove( value );
-		}
 	}
 }

@@ -38,11 +38,6 @@ namespace RennoTra.AddinInterface
 			m_AddinType = addinType;
 		}
 
-		public Type AddinType
-		{
-			get { return m_AddinType; }
-		}
-
 		public IAddin LoadAddin()
 		{
 			IAddin addin = ( IAddin )Activator.CreateInstance( m_AddinType );
