@@ -155,7 +155,7 @@ namespace RennoTra.Tests
 			icon.Icon = SystemIcons.Application;
 			icon.ContextMenu = new CommandContextMenu();
 			icon.Visible = true;
-			icon.ShowBalloon("MemoPump", "Click here", NotifyIconEx.NotifyInfoFlags.Info, 1000);
+			icon.ShowBalloon("Practice", "Click here", NotifyIconEx.NotifyInfoFlags.Info, 1000);
 			Application.DoEvents();
 			icon.Dispose();
 			Assert.False(icon.Visible);

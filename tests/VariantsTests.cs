@@ -58,7 +58,7 @@ namespace RennoTra.Tests
 		public void ARightAnswerScoresTheCardAndReachesTheEditor()
 		{
 			StartPractice();
-			Assert.Equal("MemoPump - Variants", manager.StatusBar.Panels[0].Text);
+			Assert.Equal(practice.Text, manager.StatusBar.Panels[0].Text);
 			string word = Word.Text;
 			Assert.Contains(word, new[] { "cat", "dog" });
 			Assert.Equal(word == "cat" ? "kat" : "dog", UI.Find<Label>(practice, "lblTranscription").Text);
@@ -188,7 +188,7 @@ namespace RennoTra.Tests
 			Press("btnSkip");
 			variants.ProcessMessage(new AddinMessage("RUN_TEST_MODE"));
 			Application.DoEvents();
-			Assert.Equal("MemoPump - Variants", manager.StatusBar.Panels[0].Text);
+			Assert.Equal(practice.Text, manager.StatusBar.Panels[0].Text);
 			Assert.Equal(1, log.CurrentVariant);
 		}
 	}
