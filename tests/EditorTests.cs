@@ -19,9 +19,7 @@ namespace RennoTra.Tests
 
 		private void StartEditor(params string[] settings)
 		{
-			string path = Path.Combine(DialogFolder, "editor.mpv");
-			Sample.Vocabulary().SaveBinary(path);
-			manager = Start(new[] { "LastVocabulary", path, "VisibleAddin", "Vocabulary Editor" }.Concat(settings).ToArray());
+			manager = Start(new[] { "LastVocabulary", Saved("editor.mpv"), "VisibleAddin", "Vocabulary Editor" }.Concat(settings).ToArray());
 			editor = UI.All<Form>(manager).Single(f => f.Name == "frmWordsList");
 			list = UI.Find<ListView>(editor, "lsvCards");
 		}

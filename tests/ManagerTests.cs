@@ -25,14 +25,6 @@ namespace RennoTra.Tests
 			Assert.True(Addin("Variants").IsAttached);
 			Assert.Equal("Vocabulary Editor", manager.StatusBar.Panels[0].Text);
 		}
-	
-		private string Saved(string name)
-		{
-			Vocabulary voc = Sample.Vocabulary();
-			string path = Path.Combine(DialogFolder, name);
-			Assert.True(name.EndsWith(".xml") ? voc.SaveXml(path) : voc.SaveBinary(path));
-			return path;
-		}
 
 		[Fact]
 		public void ReopensTheLastVocabularyAndSavesOpensAndSavesAsInBothFormats()

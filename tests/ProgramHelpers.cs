@@ -49,6 +49,15 @@ namespace RennoTra.Tests
 			return Manager;
 		}
 
+		/// <summary>The sample vocabulary saved under name (.xml or binary) in the dialogs' folder; its path.</summary>
+		public static string Saved(string name)
+		{
+			RennoTra.VocabularyData.Vocabulary voc = Sample.Vocabulary();
+			string path = Path.Combine(DialogFolder, name);
+			Assert.True(name.EndsWith(".xml") ? voc.SaveXml(path) : voc.SaveBinary(path));
+			return path;
+		}
+
 		public IAddin Addin(string name)
 		{
 			return AddinManager.Addins.Cast<IAddin>().Single(a => a.Name == name);

@@ -20,9 +20,7 @@ namespace RennoTra.Tests
 
 		private void StartPractice(params string[] settings)
 		{
-			string path = Path.Combine(home, "practice.mpv");
-			Sample.Vocabulary().SaveBinary(path);
-			manager = Start(new[] { "LastVocabulary", path, "VisibleAddin", "Variants", "TranslationDirection", "Direct" }.Concat(settings).ToArray());
+			manager = Start(new[] { "LastVocabulary", Saved("practice.mpv"), "VisibleAddin", "Variants", "TranslationDirection", "Direct" }.Concat(settings).ToArray());
 			practice = UI.All<Form>(manager).Single(f => f.Name == "frmVariants");
 			log = UI.All<StatisticsLog>(practice).Single();
 		}

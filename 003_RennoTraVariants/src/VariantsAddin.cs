@@ -40,17 +40,21 @@ namespace RennoTra.Variants
 			m_Form = new frmVariants(true);
 			inst.AddControl(m_Controls[m_Controls.Add(new AddinControl(AddinControlPlace.MainMenu_Window, AddinControlStyle.MenuItem, m_Form))]);
 
-			AddinControl ctrl = new AddinControl(AddinControlPlace.MainMenu_Tools, AddinControlStyle.MenuItem, null);
-			ctrl.Text = Name;
-			ctrl.Image = (System.Drawing.Image)m_Form.PreProcessMessage(new AddinMessage("GET_SMALL_ICON")).ObjectRef;
-			ctrl.Click = new EventHandler(Show_Click);
-			inst.AddControl(m_Controls[m_Controls.Add(ctrl)]);
+			inst.AddControl(Item(AddinControlPlace.MainMenu_Tools, Name, "GET_SMALL_ICON", new EventHandler(Show_Click)));
+			inst.AddControl(Item(AddinControlPlace.AddinsToolbar, Name, "GET_MIDL_ICON", new EventHandler(Show_Click)));
+		}
 
-			ctrl = new AddinControl(AddinControlPlace.AddinsToolbar, AddinControlStyle.MenuItem, null);
-			ctrl.Text = Name;
-			ctrl.Image = (System.Drawing.Image)m_Form.PreProcessMessage(new AddinMessage("GET_MIDL_ICON")).ObjectRef;
-			ctrl.Click = new EventHandler(Show_Click);
-			inst.AddControl(m_Controls[m_Controls.Add(ctrl)]);
+		/// <summary>
+		/// Describes an item for the manager to create, with the form's image for it, and keeps
+		/// the description among the add-in's controls.
+		/// </summary>
+		private AddinControl Item(AddinControlPlace place, string text, string imageMessage, EventHandler click)
+		{
+			AddinControl ctrl = new AddinControl(place, AddinControlStyle.MenuItem, null);
+			ctrl.Text = text;
+			ctrl.Image = (System.Drawing.Image)m_Form.PreProcessMessage(new AddinMessage(imageMessage)).ObjectRef;
+			ctrl.Click = click;
+			return m_Controls[m_Controls.Add(ctrl)];
 		}
 
 		/// <summary>Takes every control the add-in placed out of the manager and closes the practice.</summary>
