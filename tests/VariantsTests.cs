@@ -62,6 +62,7 @@ namespace RennoTra.Tests
 			Assert.Equal(word == "cat" ? "kat" : "dog", UI.Find<Label>(practice, "lblTranscription").Text);
 			RadioButton[] answers = UI.All<RadioButton>(Variants).ToArray();
 			Assert.Equal(new[] { "koshka, kot", "sobaka" }, answers.Select(r => r.Text).OrderBy(t => t));
+			Assert.All(answers, r => Assert.True(r.Width > TextRenderer.MeasureText(r.Text, r.Font).Width, r.Text + " is cut"));
 			answers.Single(r => (int)r.Tag == (int)Word.Tag).Checked = true;
 			Press("btnCheck");
 			Assert.Equal(1, log.RightAnswers);
@@ -85,7 +86,10 @@ namespace RennoTra.Tests
 			Assert.Equal(-4, Points(TranslationDirections.Direct, other));
 			Label struck = UI.All<Label>(Variants).Single(l => l.Text == wrong.Text);
 			Assert.True(struck.Font.Strikeout);
-			Assert.Contains(UI.All<Label>(Variants), l => l.Text == other);
+			// The right card, then its transcription, each after the one before.
+			Label hint = UI.All<Label>(Variants).Where(l => l.Text == other).OrderBy(l => l.Left).First();
+			Assert.True(hint.Left >= UI.All<RadioButton>(Variants).Max(r => r.Right));
+			Assert.True(UI.All<Label>(Variants).Single(l => l.Text == "[" && l.Top == hint.Top).Left >= hint.Left + TextRenderer.MeasureText(other, hint.Font).Width);
 			Assert.Contains("Double Penalty: True", log.Controls.OfType<RichTextBox>().Single().Text);
 		}
 
@@ -129,6 +133,7 @@ namespace RennoTra.Tests
 			Press("btnSkip");
 			Assert.Contains("You have finished Practice Successfully!", Summary());
 			Assert.Contains("Cards Processed: 0", Summary());
+			Assert.Contains("Cards Skipped: 1", Summary());
 			Assert.False(UI.Find<Button>(practice, "btnCheck").Enabled);
 
 			foreach (string word in new[] { "cat", "dog" })
@@ -165,8 +170,12 @@ namespace RennoTra.Tests
 			Assert.False(log.Visible);
 			Assert.False(UI.Item(manager, "View", "Statistics Log").Checked);
 			UI.Click(manager, "View", "Inverse Translation");
+			foreach (string word in new[] { "koshka", "kot", "sobaka" })
+				manager.LogStatistics.Add(manager.ActiveLanguage, TranslationDirections.Inverse, word).Add(new StatItem("Testing", true, "Bonus", 6));
 			NewPractice();
 			Assert.Contains(Word.Text, new[] { "koshka", "kot", "sobaka" });
+			Assert.Equal("6", UI.Find<Label>(practice, "lblFScores").Text);
+			Assert.Contains("Test Direction: Inverse", log.Controls.OfType<RichTextBox>().Single().Text);
 			manager.RaiseMessage(new AddinMessage("HideMainForm"));
 			Assert.Equal("No", manager.Config.GetSettingValue(Addin("Variants"), "ShowStatistics", ""));
 		}

@@ -411,7 +411,7 @@ namespace RennoTra.Variants
 			stLog.AddTextLog("Variants Count: " + this.m_StItem.Values["Variants Count"].ToString() + "  ");
 			this.m_StItem.Values.Add("Number of Questions", this.stLog.PlannedVariants);
 			stLog.AddTextLog("Number of Questions: " + this.m_StItem.Values["Number of Questions"].ToString() + "  ");
-			this.m_StItem.Values.Add("Test Direction", m_Config.GetSettingValue(m_Addin, "TestingDirection", "Both"));
+			this.m_StItem.Values.Add("Test Direction", m_Inst.GetParameter("DIRECTION", "Both"));
 			stLog.AddTextLog("Test Direction: " + this.m_StItem.Values["Test Direction"].ToString() + "\n");
 			
 			this.m_StItem.Values.Add("Passed Points", this.m_PassPoints);
@@ -574,9 +574,9 @@ namespace RennoTra.Variants
 				font = this.cFont;
 				ansdir = TranslationDirections.Direct;
 				
-				if (this.m_Stat[this.m_Inst.ActiveVocabulary.NativeLanguage, m_PTest[curTestWord]] != null)
-					points = this.m_Stat[this.m_Inst.ActiveVocabulary.NativeLanguage, m_PTest[curTestWord]].Sum("Testing", "Bonus") -
-						this.m_Stat[this.m_Inst.ActiveVocabulary.NativeLanguage, m_PTest[curTestWord]].Sum("Testing", "Penalty");
+				if (this.m_Stat[this.m_Inst.ActiveLanguage, m_PTest[curTestWord]] != null)
+					points = this.m_Stat[this.m_Inst.ActiveLanguage, m_PTest[curTestWord]].Sum("Testing", "Bonus") -
+						this.m_Stat[this.m_Inst.ActiveLanguage, m_PTest[curTestWord]].Sum("Testing", "Penalty");
 			}
 			this.lblFScores.Text = points.ToString();
 			this.lblFScores.ForeColor = System.Drawing.Color.Black;
@@ -635,7 +635,7 @@ namespace RennoTra.Variants
 							cardsContainer.Add(new Card(ansdir, rb.Text));
 							lbl.Font = rb.Font.Clone() as Font;
 							lbl.Text = rb.Text;
-							rb.Size = new Size(lbl.Width + 30, rb.Size.Height);
+							rb.Size = new Size(lbl.PreferredWidth + 30, rb.Size.Height);
 							if (rb.Width + 8 > m_MaxAnswerWidth)
 								m_MaxAnswerWidth = rb.Width + 8;
 							rb.TabIndex = top;
@@ -724,7 +724,7 @@ namespace RennoTra.Variants
 								chk.Font = font;
 								lbl.Font = chk.Font.Clone() as Font;
 								lbl.Text = chk.Text;
-								chk.Size = new Size(lbl.Width + 30, chk.Size.Height);
+								chk.Size = new Size(lbl.PreferredWidth + 30, chk.Size.Height);
 								// Tag is the source card's index. btnCheck treats any Tag other
 								// than the question index as wrong.
 								chk.Tag = i;
@@ -829,7 +829,7 @@ namespace RennoTra.Variants
 			lbl.AutoSize = true;
 			lbl.Text = "[";
 			lbl.Location = new Point(left, top);
-			width += lbl.Width;
+			width += lbl.PreferredWidth;
 			container.Controls.Add(lbl);
 
 			lbl = new Label();
@@ -839,7 +839,7 @@ namespace RennoTra.Variants
 			// The transcription sits 3 pixels lower than the brackets, matching the word-header
 			// layout.
 			lbl.Location = new Point(left + width, top + 3);
-			width += lbl.Width;
+			width += lbl.PreferredWidth;
 			container.Controls.Add(lbl);
 
 			lbl = new Label();
@@ -1501,7 +1501,7 @@ namespace RennoTra.Variants
 										lbl.AutoSize = true;
 										lbl.Text = this.m_PTest[position].Word;
 										lbl.Location = new Point(this.m_MaxAnswerWidth + 8, rb.Top);
-										int left = this.m_MaxAnswerWidth + 16 + lbl.Width;
+										int left = this.m_MaxAnswerWidth + 16 + lbl.PreferredWidth;
 										this.pnlVariants.Controls.Add(lbl);
 
 										//	Show transcription of native word
@@ -1512,7 +1512,7 @@ namespace RennoTra.Variants
 											lbl.AutoSize = true;
 											lbl.Text = "[";
 											lbl.Location = new Point(left, rb.Top);
-											left += lbl.Width;
+											left += lbl.PreferredWidth;
 											this.pnlVariants.Controls.Add(lbl);
 
 											lbl = new Label();
@@ -1520,7 +1520,7 @@ namespace RennoTra.Variants
 											lbl.AutoSize = true;
 											lbl.Text = this.m_PTest[position].Transcription;
 											lbl.Location = new Point(left, rb.Top + 3);
-											left += lbl.Width;
+											left += lbl.PreferredWidth;
 											this.pnlVariants.Controls.Add(lbl);
 
 											lbl = new Label();
@@ -1715,7 +1715,7 @@ namespace RennoTra.Variants
 								lbl.AutoSize = true;
 								lbl.Text = this.m_PTest[pos].Word;
 								lbl.Location = new Point(this.m_MaxAnswerWidth + 8, chk.Top);
-								int left = this.m_MaxAnswerWidth + 16 + lbl.Width;
+								int left = this.m_MaxAnswerWidth + 16 + lbl.PreferredWidth;
 								this.pnlVariants.Controls.Add(lbl);
 
 								//	Show transcription of native word
@@ -1726,7 +1726,7 @@ namespace RennoTra.Variants
 									lbl.AutoSize = true;
 									lbl.Text = "[";
 									lbl.Location = new Point(left, chk.Top);
-									left += lbl.Width;
+									left += lbl.PreferredWidth;
 									this.pnlVariants.Controls.Add(lbl);
 
 									lbl = new Label();
@@ -1734,7 +1734,7 @@ namespace RennoTra.Variants
 									lbl.AutoSize = true;
 									lbl.Text = this.m_PTest[pos].Transcription;
 									lbl.Location = new Point(left, chk.Top + 3);
-									left += lbl.Width;
+									left += lbl.PreferredWidth;
 									this.pnlVariants.Controls.Add(lbl);
 
 									lbl = new Label();
@@ -1944,8 +1944,8 @@ namespace RennoTra.Variants
 
 		/// <summary>
 		/// Replaces the answer area with a read-only box. Each SelectedText segment takes the
-		/// SelectionFont set just before it. Skipped cards are CurrentVariant minus
-		/// ProcessedVariants.
+		/// SelectionFont set just before it. CurrentVariant counts from 1, so skipped cards are
+		/// CurrentVariant - 1 minus ProcessedVariants.
 		/// </summary>
 		private void ShowPracticeSummary(string message, bool ShowSummary)
 		{
@@ -1981,7 +1981,7 @@ namespace RennoTra.Variants
 			rtb.SelectedText = "\n\t\t";
 			rtb.SelectedText = "Cards Processed: " + this.stLog.ProcessedVariants.ToString();
 			rtb.SelectedText = "\n\t\t";
-			rtb.SelectedText = "Cards Skipped: " + System.Convert.ToString(this.stLog.CurrentVariant - this.stLog.ProcessedVariants);
+			rtb.SelectedText = "Cards Skipped: " + System.Convert.ToString(this.stLog.CurrentVariant - 1 - this.stLog.ProcessedVariants);
 			rtb.SelectedText = "\n\t\t";
 			rtb.SelectedText = "Right Answers: " + this.stLog.RightAnswers.ToString();
 			rtb.SelectedText = "\n\t\t";
