@@ -157,6 +157,13 @@ namespace RennoTra.Tests
 			Select("kitty");
 			UI.Dialogs(() => UI.Click(manager, "Edit", "Edit Card"), form => UI.Button(form, "Cancel").PerformClick());
 			Assert.Equal("kitty", Cards[1].Word);
+
+			UI.Click(manager, "View", "Inverse Translation");
+			Select("sobaka");
+			UI.Dialogs(() => UI.Click(manager, "Edit", "Edit Card"), Fill("txtWord", "psina", "OK"));
+			Assert.Equal(new[] { "D:dog", "D:kitty", "I:koshka", "I:psina" }, Sample.Words(Cards));
+			Assert.Equal("psina", Cards[0].Translations[0].Text);
+			Assert.Equal(new[] { "koshka", "psina" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
 		}
 
 		[Fact]
@@ -213,6 +220,7 @@ namespace RennoTra.Tests
 			manager.ActiveVocabulary.Languages.Add(new Language("German"));
 			manager.RaiseMessage(new AddinMessage("VOCABULARY_CHANGED"));
 			manager.RaiseMessage(new AddinMessage("LANGUAGE_CHANGED"));
+			UI.Dialogs(() => UI.Click(manager, "File", "Save Vocabulary As"), UI.FileName("languages.mpv"));
 			CommandContextMenu menu = (CommandContextMenu)list.ContextMenu;
 			menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Direct Translation").PerformClick();
 			Application.DoEvents();
@@ -285,6 +293,27 @@ namespace RennoTra.Tests
 				UI.Button(form, "Cancel").PerformClick();
 			});
 			Assert.Equal("Edited", voc.Name);
+		}
+
+		[Fact]
+		public void SelectingAnArticleOrTermInThePropertiesLeavesItAsItWas()
+		{
+			StartEditor();
+			UI.Dialogs(() => UI.Click(manager, "File", "Vocabulary Properties"), form =>
+			{
+				TabControl tabs = UI.All<TabControl>(form).Single();
+				foreach (string name in new[] { "lstArticles", "lstGrammar" })
+				{
+					tabs.SelectedIndex = name == "lstArticles" ? 3 : 4;
+					ListBox items = UI.Find<ListBox>(form, name);
+					UI.All<Button>(form).First(b => b.Tag == items && b.Text == "&Add").PerformClick();
+					items.SelectedIndex = 0;
+				}
+				UI.Button(form, "OK").PerformClick();
+			});
+			Vocabulary voc = manager.ActiveVocabulary;
+			Assert.Equal(new[] { "the:definite", "New Article:" }, voc.Articles.Cast<Article>().Select(a => a.Name + ":" + a.Description));
+			Assert.Equal(new[] { "n:noun", "New Term:" }, voc.Grammar.Cast<GrammaticalTerm>().Select(t => t.Name + ":" + t.Description));
 		}
 
 		[Fact]

@@ -1420,6 +1420,8 @@ namespace RennoTra {
 					this.mVocabulary = null;
 				}
 				else {
+					// Saving assigns the same vocabulary again: its language items stay, as the add-ins hold them.
+					bool sameVocabulary = value == this.mVocabulary;
 					this.mVocabulary = value;
 					if(mVocabulary.FileName.Length == 0) {
 						this.Text = mVocabulary.Name + " - MemoPump Manager";
@@ -1430,7 +1432,9 @@ namespace RennoTra {
 						// as "words.mpv - MemoPump Manager".
 						this.Text = mVocabulary.FileName.Substring(mVocabulary.FileName.LastIndexOf("\\")+1) + " - MemoPump Manager";
 					}
-					InitializeLanguageBar();
+					if(!sameVocabulary) {
+						InitializeLanguageBar();
+					}
 				}
 			}
 		}

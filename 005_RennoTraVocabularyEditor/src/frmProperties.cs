@@ -115,8 +115,11 @@ namespace RennoTra.VocabularyEditor
 			if (lstArticles.SelectedIndex < 0)
 				return;
 			Article article = m_Articles[lstArticles.SelectedIndex];
-			article.Name = txtArticleName.Text;
-			article.Description = txtArticleDescription.Text;
+			// Only the box that changed is written: selecting an item fills both boxes in turn.
+			if (sender == txtArticleName)
+				article.Name = txtArticleName.Text;
+			else
+				article.Description = txtArticleDescription.Text;
 			lstArticles.Items[lstArticles.SelectedIndex] = article.Name;
 		}
 
@@ -125,8 +128,11 @@ namespace RennoTra.VocabularyEditor
 			if (lstGrammar.SelectedIndex < 0)
 				return;
 			GrammaticalTerm term = m_Grammar[lstGrammar.SelectedIndex];
-			term.Name = txtTermName.Text;
-			term.Description = txtTermDescription.Text;
+			// Only the box that changed is written: selecting an item fills both boxes in turn.
+			if (sender == txtTermName)
+				term.Name = txtTermName.Text;
+			else
+				term.Description = txtTermDescription.Text;
 			lstGrammar.Items[lstGrammar.SelectedIndex] = term.Name;
 		}
 
