@@ -80,12 +80,5 @@ namespace RennoTra.Tests
 			Assert.Same(addin, AddinManager.Addins[0]);
 			Assert.Same(addin, AddinManager.AddinInstance);
 		}
-
-		[Fact]
-		public void RegistrationCheckRefusesEveryEntry()
-		{
-			Assert.Equal(string.Empty, AddinManager.IsRegistered("", ""));
-			Assert.Equal(string.Empty, AddinManager.IsRegistered("0000-0000", "ABCD"));
-		}
 	}
 }

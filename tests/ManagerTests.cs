@@ -218,7 +218,14 @@ namespace RennoTra.Tests
 		[Fact]
 		public void ClosingStoresTheSettingsAndWritesTheLogDeletingOldOnes()
 		{
+			Configuration config = new Configuration();
+			config.LoadSettings(ConfigPlace.UserProfile);
+			string[] bounds = { "Left", "60", "Top", "50", "Width", "900", "Height", "650" };
+			for (int i = 0; i < bounds.Length; i += 2)
+				config.SetSettingValue("frmManager", bounds[i], bounds[i + 1]);
+			config.SaveSettings(ConfigPlace.UserProfile);
 			frmManager manager = Start("LastVocabulary", Saved("closing.xml"), "LogFilesDaysCount", "3");
+			Assert.Equal(new System.Drawing.Rectangle(60, 50, 900, 650), manager.Bounds);
 			UI.Click(manager, "View", "Direct Translation");
 			UI.Click(manager, "View", "Statusbar");
 			Directory.CreateDirectory(LogFolder);
@@ -234,7 +241,7 @@ namespace RennoTra.Tests
 			Assert.Equal(Path.Combine(DialogFolder, "closing.xml"), stored.GetSettingValue("LastVocabulary", ""));
 			Assert.Equal("Direct", stored.GetSettingValue("TranslationDirection", ""));
 			Assert.Equal("No", stored.GetSettingValue("StatusbarVisible", ""));
-			Assert.NotEqual("", stored.GetSettingValue("frmManager", "Width", ""));
+			Assert.Equal("900", stored.GetSettingValue("frmManager", "Width", ""));
 			string[] logs = Directory.GetFiles(LogFolder, "*.log");
 			Assert.Contains("Session", File.ReadAllText(Assert.Single(logs)));
 			Assert.False(File.Exists(Path.Combine(LogFolder, "RennoTra.stat")));
@@ -258,5 +265,25 @@ namespace RennoTra.Tests
 			Application.DoEvents();
 			Assert.Equal(FormWindowState.Normal, manager.WindowState);
 		}
-}
+
+		[Fact]
+		public void ThePracticeOfferedFromTheTrayShowsAsAWindowOfItsOwnAndOpenManagerTakesItBack()
+		{
+			frmManager manager = Start("MinimizeToTray", "Yes", "VisibleAddin", "Variants");
+			Form practice = UI.All<Form>(manager).Single(f => f.Name == "frmVariants");
+			X.Minimize(manager);
+			Assert.Equal(FormWindowState.Minimized, manager.WindowState);
+			// What a click on the balloon that offers the practice sends.
+			Addin("Variants").ProcessMessage(new AddinMessage("RUN_TEST_MODE"));
+			Application.DoEvents();
+			Assert.Null(practice.Parent);
+			Assert.True(X.Viewable(practice));
+
+			CommandContextMenu tray = (CommandContextMenu)Private(manager, "trayMenu");
+			tray.MenuItems.Cast<MenuItem>().Single(m => m.Text == "&Open Manager").PerformClick();
+			Application.DoEvents();
+			Assert.Same(manager, practice.Parent);
+			Assert.True(practice.Visible);
+		}
+	}
 }

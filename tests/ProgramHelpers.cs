@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using RennoTra.AddinInterface;
 using RennoTra.Controls;
@@ -209,6 +210,63 @@ namespace RennoTra.Tests
 					captions.Add(form.Text);
 				form.DialogResult = result;
 			};
+		}
+	}
+
+	/// <summary>
+	/// Xlib, to do a window manager's part in minimizing a form (the tests run with none) and to
+	/// ask the X server whether a form can be seen.
+	/// </summary>
+	public static class X
+	{
+		[DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
+		[DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
+		[DllImport("libX11.so.6")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+		[DllImport("libX11.so.6")] private static extern int XChangeProperty(IntPtr display, IntPtr window, IntPtr property, IntPtr type, int format, int mode, IntPtr[] data, int count);
+		[DllImport("libX11.so.6")] private static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+		[DllImport("libX11.so.6")] private static extern int XFree(IntPtr data);
+		[DllImport("libX11.so.6")] private static extern int XGetWindowAttributes(IntPtr display, IntPtr window, out WindowAttributes attributes);
+
+		[StructLayout(LayoutKind.Sequential)]
+		private struct WindowAttributes
+		{
+			public int x, y, width, height, border_width, depth;
+			public IntPtr visual, root;
+			public int window_class, bit_gravity, win_gravity, backing_store;
+			public IntPtr backing_planes, backing_pixel;
+			public int save_under;
+			public IntPtr colormap;
+			public int map_installed, map_state;
+			public IntPtr all_event_masks, your_event_mask, do_not_propagate_mask;
+			public int override_redirect;
+			public IntPtr screen;
+		}
+
+		/// <summary>Marks the form's frame hidden, as a window manager does on minimizing, and waits until the form sees it.</summary>
+		public static void Minimize(Form form)
+		{
+			IntPtr display = XOpenDisplay(null), root, frame, children;
+			int count;
+			XQueryTree(display, form.Handle, out root, out frame, out children, out count);
+			XFree(children);
+			IntPtr[] hidden = { XInternAtom(display, "_NET_WM_STATE_HIDDEN", false) };
+			XChangeProperty(display, frame, XInternAtom(display, "_NET_WM_STATE", false), (IntPtr)4, 32, 0, hidden, 1);
+			XCloseDisplay(display);
+			for (int i = 0; i < 100 && form.WindowState != FormWindowState.Minimized; i++)
+			{
+				System.Threading.Thread.Sleep(20);
+				Application.DoEvents();
+			}
+		}
+
+		/// <summary>Whether the form's window and all its parents are mapped on the screen.</summary>
+		public static bool Viewable(Form form)
+		{
+			IntPtr display = XOpenDisplay(null);
+			WindowAttributes attributes;
+			XGetWindowAttributes(display, form.Handle, out attributes);
+			XCloseDisplay(display);
+			return attributes.map_state == 2;
 		}
 	}
 }

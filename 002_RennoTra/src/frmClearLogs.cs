@@ -71,12 +71,12 @@ namespace RennoTra {
 			this.rbAll.SetBounds(12, 12, 260, 22);
 			this.rbAll.Text = "Delete &all log files";
 			this.rbOlder.Name = "rbOlder";
-			this.rbOlder.SetBounds(12, 40, 120, 22);
+			this.rbOlder.SetBounds(12, 40, 160, 22);
 			this.rbOlder.Text = "Delete logs &older than";
 			this.txtDays.Name = "txtDays";
-			this.txtDays.SetBounds(136, 40, 40, 20);
+			this.txtDays.SetBounds(176, 40, 40, 20);
 			this.txtDays.Text = "15";
-			this.lblDays.SetBounds(182, 43, 60, 20);
+			this.lblDays.SetBounds(222, 43, 50, 20);
 			this.lblDays.Text = "days";
 			this.btnOk.SetBounds(116, 76, 75, 23);
 			this.btnOk.Text = "OK";

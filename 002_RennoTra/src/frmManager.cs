@@ -80,7 +80,6 @@ namespace RennoTra {
 			// TranslationDirection and the registration values. It must also run before
 			// ActiveVocabulary is set, because that setter fills the View menu.
 			InitializeCommandbar();
-			LoadControlState(this);
 
 			mStat = new Statistics();
 			switch (mConfig.GetSettingValue("SaveStatistics","UserProfile")) {
@@ -177,6 +176,12 @@ namespace RennoTra {
 			else {
 				timer.Enabled = false;
 			}
+		}
+
+		// The stored bounds are restored once the form's auto-scaling, applied at load, is done.
+		protected override void OnLoad(EventArgs e) {
+			base.OnLoad(e);
+			LoadControlState(this);
 		}
 
 		protected override void OnClosing(CancelEventArgs e) {
@@ -1129,6 +1134,15 @@ namespace RennoTra {
 							f.TopLevel = true;
 							f.FormBorderStyle = FormBorderStyle.Sizable; 
 							f.Dock = DockStyle.None;
+							// Mono keeps the window it made for the embedded form out of sight; a
+							// changed ShowInTaskbar makes it anew as a window of its own. Its controls
+							// wait outside meanwhile, or Mono leaves their old windows in the new one.
+							Control[] controls = new Control[f.Controls.Count];
+							f.Controls.CopyTo(controls, 0);
+							f.Controls.Clear();
+							f.ShowInTaskbar = !f.ShowInTaskbar;
+							f.ShowInTaskbar = !f.ShowInTaskbar;
+							f.Controls.AddRange(controls);
 							this.sForms.Add(f,message.Addin);
 						}
 						f.Show();
