@@ -1135,11 +1135,8 @@ namespace RennoTra {
 							f.FormBorderStyle = FormBorderStyle.Sizable; 
 							f.Dock = DockStyle.None;
 							// Mono keeps the window it made for the embedded form out of sight; a
-							// changed ShowInTaskbar makes it anew as a window of its own. Its controls
-							// wait outside meanwhile, or Mono leaves their old windows in the new one.
-							Control[] controls = new Control[f.Controls.Count];
-							f.Controls.CopyTo(controls, 0);
-							f.Controls.Clear();
+							// changed ShowInTaskbar makes it anew as a window of its own.
+							Control[] controls = TakeControls(f);
 							f.ShowInTaskbar = !f.ShowInTaskbar;
 							f.ShowInTaskbar = !f.ShowInTaskbar;
 							f.Controls.AddRange(controls);
@@ -1855,7 +1852,9 @@ namespace RennoTra {
 				f.TopLevel = false;
 				f.FormBorderStyle = FormBorderStyle.None; 
 				f.Dock = DockStyle.Fill;
+				Control[] controls = TakeControls(f);
 				this.Controls.Add(f);
+				f.Controls.AddRange(controls);
 				f.BringToFront();
 				addin.ProcessMessage(new AddinMessage("SHOW_AS_EMBEDED_FORM"));
 				if(vis) {
@@ -1864,6 +1863,17 @@ namespace RennoTra {
 				}
 			}
 			this.sForms.Clear();
+		}
+
+		/// <summary>
+		/// Takes the form's controls out while Mono makes its window anew, on going into the manager
+		/// or out of it; else Mono leaves their old windows in the new one, drawn over its content.
+		/// </summary>
+		private static Control[] TakeControls(Form f) {
+			Control[] controls = new Control[f.Controls.Count];
+			f.Controls.CopyTo(controls, 0);
+			f.Controls.Clear();
+			return controls;
 		}
 
 		private void frmManager_Deactivate(object sender, System.EventArgs e) {
