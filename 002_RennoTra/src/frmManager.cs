@@ -1431,7 +1431,8 @@ namespace RennoTra {
 					this.mVocabulary = null;
 				}
 				else {
-					// Saving assigns the same vocabulary again: its language items stay, as the add-ins hold them.
+					// Saving assigns the same vocabulary again: its language items stay, as the
+					// add-ins hold them.
 					bool sameVocabulary = value == this.mVocabulary;
 					this.mVocabulary = value;
 					if(mVocabulary.FileName.Length == 0) {

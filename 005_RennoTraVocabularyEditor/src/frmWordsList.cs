@@ -559,7 +559,8 @@ namespace RennoTra.VocabularyEditor
 				int newIndex = m_Cards.Update(index, Vcard);
 
 				if(m_Direction != DIRECTION_BOTH) {
-					// The language's list holds both directions, so the card has a place of its own there.
+					// The language's list holds both directions, so the card has a place of its
+					// own there.
 					list.Update(list.GetCard(m_Cards[newIndex]), Vcard);
 
 					lsvCards.Items.RemoveAt(index);
