@@ -86,28 +86,32 @@ namespace RennoTra.Tests
 		public void AddsACardWithATranslationArticleAndPhrase()
 		{
 			StartEditor();
-			UI.Dialogs(() => UI.Click(manager, "Edit", "Add Card"),
+			bool[] disposed = UI.Dialogs(() => UI.Click(manager, "Edit", "Add Card"),
 				form =>
 				{
 					UI.Find<TextBox>(form, "txtWord").Text = "mouse";
 					UI.Find<TextBox>(form, "txtTranscription").Text = "maus";
 					UI.Button(form, "Add").PerformClick();
+					UI.Button(form, "Edit").PerformClick();
 					UI.Button(form, "OK").PerformClick();
 				},
+				Fill("txtTranslation", "mysh", "OK"),
 				form =>
 				{
-					UI.Find<TextBox>(form, "txtTranslation").Text = "mysh";
 					UI.Find<ComboBox>(form, "cmbArticle").SelectedIndex = 1;
 					UI.Find<ComboBox>(form, "cmbGrammar").SelectedIndex = 1;
 					UI.Item(form, "Add Phrase").PerformClick();
+					UI.Item(form, "Edit Phrase").PerformClick();
 					UI.Button(form, "OK").PerformClick();
 				},
 				form =>
 				{
 					UI.Find<TextBox>(form, "txtText").Text = "grey mouse";
-					UI.Find<TextBox>(form, "txtTranslation").Text = "seraya mysh";
+					UI.Find<TextBox>(form, "txtTranslation").Text = "mysh";
 					UI.Button(form, "OK").PerformClick();
-				});
+				},
+				Fill("txtTranslation", "seraya mysh", "OK"));
+			Assert.Equal(Enumerable.Repeat(true, 5), disposed);
 			Card mouse = Cards[Cards.GetCard(new Card(TranslationDirections.Direct, "mouse"))];
 			Assert.Equal("maus", mouse.Transcription);
 			Translation mysh = mouse.Translations.Cast<Translation>().Single();
@@ -125,7 +129,7 @@ namespace RennoTra.Tests
 		{
 			StartEditor();
 			List<string> said = new List<string>();
-			UI.Dialogs(() => UI.Click(manager, "Edit", "Add Card"),
+			bool[] disposed = UI.Dialogs(() => UI.Click(manager, "Edit", "Add Card"),
 				form =>
 				{
 					UI.Button(form, "OK").PerformClick();
@@ -133,6 +137,7 @@ namespace RennoTra.Tests
 					UI.Button(form, "Cancel").PerformClick();
 				}, UI.Answer(DialogResult.OK, said));
 			Assert.Equal(new[] { "Incorrect Data", "still open" }, said);
+			Assert.Equal(new[] { true, true }, disposed);
 			Assert.Equal(5, Cards.Count);
 			Assert.False(manager.ActiveVocabulary.Modified);
 		}
@@ -160,7 +165,7 @@ namespace RennoTra.Tests
 
 			UI.Click(manager, "View", "Inverse Translation");
 			Select("sobaka");
-			UI.Dialogs(() => UI.Click(manager, "Edit", "Edit Card"), Fill("txtWord", "psina", "OK"));
+			Assert.Equal(new[] { true }, UI.Dialogs(() => UI.Click(manager, "Edit", "Edit Card"), Fill("txtWord", "psina", "OK")));
 			Assert.Equal(new[] { "D:dog", "D:kitty", "I:koshka", "I:psina" }, Sample.Words(Cards));
 			Assert.Equal("psina", Cards[0].Translations[0].Text);
 			Assert.Equal(new[] { "koshka", "psina" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));

@@ -112,7 +112,7 @@ namespace RennoTra.Tests
 		{
 			frmManager manager = Start();
 			List<string> said = new List<string>();
-			UI.Dialogs(() => UI.Click(manager, "Tools", "Options"), form =>
+			bool[] disposed = UI.Dialogs(() => UI.Click(manager, "Tools", "Options"), form =>
 			{
 				Assert.Equal("18", UI.Find<TextBox>(form, "PassingPoints").Text);
 				Assert.True(UI.Find<CheckBox>(form, "DeleteLogFiles").Checked);
@@ -124,10 +124,28 @@ namespace RennoTra.Tests
 				UI.Button(form, "OK").PerformClick();
 			}, UI.Answer(DialogResult.OK, said));
 			Assert.Equal("Options", said.Single());
+			// A message box left to its finalizer lays out its dialog after the dialog's fonts are gone.
+			Assert.Equal(new[] { true, true }, disposed);
 			Assert.Equal("Yes", Setting("EnableTestingMode"));
 			Assert.Equal("ProgramProfile", Setting("SaveLogFiles"));
 			Assert.Equal("10", Setting("TestInterval"));
 			Assert.Equal("No", Setting("MinimizeToTray"));
+		}
+
+		[Fact]
+		public void TheTrayIconTurnedOnInOptionsTakesTheTitleOfAVocabularyAtALongPath()
+		{
+			string name = new string('w', 50) + ".xml", path = Path.Combine(DialogFolder, new string('f', 50), name);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			Assert.True(Sample.Vocabulary().SaveXml(path));
+			frmManager manager = Start("LastVocabulary", path);
+			Assert.Equal(name + " - MemoPump Manager", manager.Text);
+			UI.Dialogs(() => UI.Click(manager, "Tools", "Options"), form =>
+			{
+				UI.Find<CheckBox>(form, "MinimizeToTray").Checked = true;
+				UI.Button(form, "OK").PerformClick();
+			});
+			Assert.Equal(manager.Text.Substring(0, 63), ((NotifyIconEx)Private(manager, "mNIcon")).Text);
 		}
 
 		private string LogFolder { get { return Path.Combine(home, "data", "RennoTra"); } }
@@ -155,7 +173,15 @@ namespace RennoTra.Tests
 			Assert.Equal(new[] { today }, Directory.GetFiles(LogFolder, "*.log").Select(Path.GetFileName));
 			Assert.True(File.Exists(Path.Combine(LogFolder, "RennoTra.stat")));
 			Assert.Contains("LOG_CLEAR", listener.Heard);
-			UI.Dialogs(() => UI.Click(manager, "Tools", "Clear Logs"), form => UI.Button(form, "OK").PerformClick());
+			bool[] disposed = UI.Dialogs(() => UI.Click(manager, "Tools", "Clear Logs"), form =>
+			{
+				UI.Find<RadioButton>(form, "rbOlder").Checked = true;
+				UI.Find<TextBox>(form, "txtDays").Text = "abc";
+				UI.Button(form, "OK").PerformClick();
+				UI.Find<RadioButton>(form, "rbAll").Checked = true;
+				UI.Button(form, "OK").PerformClick();
+			}, UI.Answer(DialogResult.OK));
+			Assert.Equal(new[] { true, true }, disposed);
 			Assert.Empty(Directory.GetFiles(LogFolder, "*.log"));
 		}
 
@@ -201,7 +227,7 @@ namespace RennoTra.Tests
 			Assert.Contains("unregistered", about);
 
 			List<string> said = new List<string>();
-			UI.Dialogs(() => UI.Click(manager, "Help", "Registration"), form =>
+			bool[] disposed = UI.Dialogs(() => UI.Click(manager, "Help", "Registration"), form =>
 			{
 				UI.Find<TextBox>(form, "txtUserName").Text = "User";
 				UI.Find<TextBox>(form, "txtSerialNo").Text = "1234-5678";
@@ -211,6 +237,7 @@ namespace RennoTra.Tests
 				form.DialogResult = DialogResult.Cancel;
 			}, UI.Answer(DialogResult.OK, said));
 			Assert.Equal(new[] { "Registration", "still open" }, said);
+			Assert.Equal(new[] { true, true }, disposed);
 			Assert.Equal("", Setting("SerialNo"));
 			Assert.NotNull(UI.Item(manager, "Help", "Registration"));
 		}
@@ -269,7 +296,7 @@ namespace RennoTra.Tests
 		[Fact]
 		public void ThePracticeOfferedFromTheTrayShowsAsAWindowOfItsOwnAndOpenManagerTakesItBack()
 		{
-			frmManager manager = Start("MinimizeToTray", "Yes", "VisibleAddin", "Variants");
+			frmManager manager = Start("LastVocabulary", Saved("tray.xml"), "MinimizeToTray", "Yes", "VisibleAddin", "Variants");
 			Form practice = UI.All<Form>(manager).Single(f => f.Name == "frmVariants");
 			X.Minimize(manager);
 			Assert.Equal(FormWindowState.Minimized, manager.WindowState);

@@ -135,13 +135,15 @@ namespace RennoTra.Tests
 		/// <summary>
 		/// Runs act while each modal dialog it opens, in turn, is handed to the next handler (run
 		/// inside that dialog's own loop); a dialog beyond the handlers, or whose handler fails, is
-		/// cancelled.
+		/// cancelled. Returns, for each dialog handled, whether the program disposed it or the dialog
+		/// that owned it.
 		/// </summary>
-		public static void Dialogs(Action act, params Action<Form>[] handlers)
+		public static bool[] Dialogs(Action act, params Action<Form>[] handlers)
 		{
 			HashSet<Form> seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
-			List<Form> handled = new List<Form>();
+			List<Form> handled = new List<Form>(), owners = new List<Form>();
 			int next = 0;
+			bool[] disposed = null;
 			Exception failure = null;
 			Timer timer = new Timer();
 			timer.Interval = 50;
@@ -153,6 +155,7 @@ namespace RennoTra.Tests
 						continue;
 					seen.Add(form);
 					handled.Add(form);
+					owners.Add(form.Owner);
 					Action<Form> handler = next < handlers.Length ? handlers[next] : f => f.DialogResult = DialogResult.Cancel;
 					next++;
 					form.BeginInvoke((Action)(() =>
@@ -175,13 +178,14 @@ namespace RennoTra.Tests
 			{
 				act();
 				Application.DoEvents();
+				disposed = handled.Select((f, i) => f.IsDisposed || owners[i] != null && owners[i].IsDisposed).ToArray();
 			}
 			finally
 			{
 				timer.Dispose();
-				// Mono leaves closed dialogs and message boxes undisposed, and a message box's
-				// finalizer lays out its owner, whose fonts may be finalized already: they are
-				// disposed here, message boxes first.
+				// A message box's finalizer lays out its owner, whose fonts may be finalized
+				// already: dialogs the program leaves undisposed are disposed here, message boxes
+				// first.
 				foreach (Form form in handled.Where(f => f.Owner != null).Concat(handled.Where(f => f.Owner == null)).ToArray())
 					if (!form.Visible && !form.IsDisposed)
 						form.Dispose();
@@ -189,6 +193,7 @@ namespace RennoTra.Tests
 			if (failure != null)
 				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
 			Assert.Equal(handlers.Length, next);
+			return disposed;
 		}
 
 		/// <summary>A handler that enters a file name of ManagerHome.DialogFolder in a file dialog and accepts it.</summary>

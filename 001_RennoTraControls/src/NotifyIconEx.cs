@@ -33,10 +33,11 @@ namespace RennoTra.Controls
             set { icon.Icon = value; }
         }
 
+        /// <summary>Any length; the tray tip shows the first 63 characters.</summary>
         public string Text
         {
             get { return icon.Text; }
-            set { icon.Text = value; }
+            set { icon.Text = value != null && value.Length > 63 ? value.Substring(0, 63) : value; }
         }
 
         public bool Visible

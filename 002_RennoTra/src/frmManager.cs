@@ -1439,10 +1439,10 @@ namespace RennoTra {
 						this.Text = mVocabulary.Name + " - MemoPump Manager";
 					}
 					else {
-						// The title shows only the part of the path after the last backslash. For
+						// The title shows only the file name, by the platform's own separators. For
 						// example, a vocabulary saved as a full path ending in "words.mpv" shows
 						// as "words.mpv - MemoPump Manager".
-						this.Text = mVocabulary.FileName.Substring(mVocabulary.FileName.LastIndexOf("\\")+1) + " - MemoPump Manager";
+						this.Text = Path.GetFileName(mVocabulary.FileName) + " - MemoPump Manager";
 					}
 					if(!sameVocabulary) {
 						InitializeLanguageBar();
@@ -1542,6 +1542,7 @@ namespace RennoTra {
 					this.helpMenu.Items.RemoveAt(1);
 				}
 			}
+			frm.Dispose();
 		}
 
 		private void Options_Click(object sender, System.EventArgs e) {
@@ -1556,6 +1557,7 @@ namespace RennoTra {
 				this.Select();
 			}
 			frm.ShowDialog();	
+			frm.Dispose();
 
 			if(mConfig.GetSettingValue("MinimizeToTray","No") == "Yes") {
 				if(mNIcon == null) {
@@ -1587,6 +1589,7 @@ namespace RennoTra {
 		private void ClearLogs_Click(object sender, System.EventArgs e) {
 			Form frm = new frmClearLogs();
 			frm.ShowDialog();
+			frm.Dispose();
 		}
 
 		private void AddinManager_Click(object sender, EventArgs e) {
@@ -1683,7 +1686,7 @@ namespace RennoTra {
 					fileName = ActiveVocabulary.Name;
 				}
 				else {
-					fileName = ActiveVocabulary.FileName.Substring(ActiveVocabulary.FileName.LastIndexOf("\\")+1);
+					fileName = Path.GetFileName(ActiveVocabulary.FileName);
 				}
 				result = MessageBox.Show("Save changes to " + fileName,"MemoPump",MessageBoxButtons.YesNoCancel,MessageBoxIcon.Question);
 				if(result == DialogResult.Yes) {

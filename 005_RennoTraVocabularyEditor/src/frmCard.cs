@@ -75,6 +75,7 @@ namespace RennoTra.VocabularyEditor
 			frmEdit.Text = "Add new Translation";
 			if (frmEdit.ShowDialog() == DialogResult.OK)
 				LoadTranslations(m_Translations.Add(tr));
+			frmEdit.Dispose();
 		}
 
 		private void btnEdit_Click(object sender, EventArgs e)
@@ -85,6 +86,7 @@ namespace RennoTra.VocabularyEditor
 			Form frmEdit = new frmTranslation(m_Translations[index], m_Card.Direction);
 			frmEdit.Text = "Edit existing Translation";
 			frmEdit.ShowDialog();
+			frmEdit.Dispose();
 			LoadTranslations(index);
 		}
 

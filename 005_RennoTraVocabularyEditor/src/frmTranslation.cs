@@ -880,6 +880,7 @@ namespace RennoTra.VocabularyEditor
 					cMenu.DependentMenuBarItem(btnDelete).Enabled = true;
 				}						
 			}
+			frmPhrase.Dispose();
 		}
 
 		/// <summary>
@@ -908,6 +909,7 @@ namespace RennoTra.VocabularyEditor
 					lsvPhrases.Items[index].SubItems[0].Text=phrase.Text;
 					txtPhraseTransl.Text=phrase.Translation;
 				}
+				frmPhrase.Dispose();
 			}
 		}
 

@@ -462,7 +462,7 @@ namespace RennoTra.VocabularyEditor
 				}
 				m_Inst.ActiveVocabulary.Modified = true;
 			}
-
+			frmEdit.Dispose();
 		}
 
 		/// <summary>
@@ -587,6 +587,7 @@ namespace RennoTra.VocabularyEditor
 				m_Inst.StatusBar.Panels[3].Text = "Memorized: " + m_Memorized;
 
 			}
+			frmEdit.Dispose();
 		}
 
 		/// <summary>
