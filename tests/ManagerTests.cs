@@ -124,7 +124,8 @@ namespace RennoTra.Tests
 				UI.Button(form, "OK").PerformClick();
 			}, UI.Answer(DialogResult.OK, said));
 			Assert.Equal("Options", said.Single());
-			// A message box left to its finalizer lays out its dialog after the dialog's fonts are gone.
+			// A message box left to its finalizer lays out its dialog after the dialog's fonts are
+			// gone.
 			Assert.Equal(new[] { true, true }, disposed);
 			Assert.Equal("Yes", Setting("EnableTestingMode"));
 			Assert.Equal("ProgramProfile", Setting("SaveLogFiles"));
