@@ -1218,7 +1218,13 @@ namespace RennoTra {
 					this.toolbarsMenu.Items.Remove((CommandBarItem)control.RefControl);
 					break;
 				case AddinControlPlace.TrayMenu:
-					this.trayMenu.Items.Remove((CommandBarItem)control.RefControl);
+					// A supplied tray control is a MenuItem, as AddControl takes it.
+					if(control.RefControl is MenuItem) {
+						this.trayMenu.MenuItems.Remove((MenuItem)control.RefControl);
+					}
+					else {
+						this.trayMenu.Items.Remove((CommandBarItem)control.RefControl);
+					}
 					break;
 			}
 		}

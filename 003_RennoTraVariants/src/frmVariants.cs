@@ -50,7 +50,8 @@ namespace RennoTra.Variants
 		}
 
 		/// <summary>
-		/// StatLogChk is created only on this path, so it stays null for a form built standalone.
+		/// StatLogChk is created only on this path, so it stays null for a form built standalone
+		/// until the host embeds it.
 		/// </summary>
 		private void InitializeCommandbar()
 		{
@@ -260,6 +261,8 @@ namespace RennoTra.Variants
 					this.btnFinish.Visible = false;
 					this.lblFinish.Visible = false;
 					this.isEmbeded = true;
+					if (this.StatLogChk == null)
+						InitializeCommandbar();
 					break;
 				}
 					#endregion
@@ -399,6 +402,9 @@ namespace RennoTra.Variants
 			if ((this.m_Portion.GetCards(TranslationDirections.Direct).Count == 0) && (m_Config.GetSettingValue("PortionCreating", "AutomaticPortionCreate") != "ManualPortionCreate"))
 			{
 				ShowPracticeSummary("You are Memorized all Cards for " + m_Inst.ActiveLanguage.Name + " language in this Vocabulary!", false);
+				this.btnCheck.Enabled = false;
+				this.btnSkip.Enabled = false;
+				this.btnMemorize.Enabled = false;
 				return;
 			}
 
@@ -527,6 +533,8 @@ namespace RennoTra.Variants
 			this.btnSkip.Enabled = true;
 			this.btnMemorize.Enabled = true;
 
+			for (int i = this.pnlVariants.Controls.Count - 1; i >= 0; i--)
+				this.pnlVariants.Controls[i].Dispose();
 			this.pnlVariants.Controls.Clear();
 
 			this.lblWord.Text = string.Empty;
@@ -1657,6 +1665,7 @@ namespace RennoTra.Variants
 						//	Backward borrowed cards
 						if (testingWordDirection != m_PTest[pos].Direction)
 						{
+							addMessage = string.Empty;
 							if (this.m_DoublePenalty)
 							{
 								this.m_Stat.Add(usedLanguage, this.m_PTest[pos]).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
@@ -1949,6 +1958,8 @@ namespace RennoTra.Variants
 		/// </summary>
 		private void ShowPracticeSummary(string message, bool ShowSummary)
 		{
+			for (int i = this.pnlVariants.Controls.Count - 1; i >= 0; i--)
+				this.pnlVariants.Controls[i].Dispose();
 			this.pnlVariants.Controls.Clear();
 
 			RichTextBox rtb = new RichTextBox();

@@ -136,10 +136,10 @@ namespace	RennoTra.VocabularyData
 		/// "Test" items with "Right"=2 and 3 give Sum("Test","Right") = 5.
 		/// </summary>
 		public int Sum ( string action, string dataname )
-		{	if ( !this.m_Sums.ContainsKey ( action+dataname ) )
+		{	if ( !this.m_Sums.ContainsKey ( action+"\0"+dataname ) )
 			{	return 0;
 			}
-			return (int) this.m_Sums [ action+dataname ];
+			return (int) this.m_Sums [ action+"\0"+dataname ];
 		}
 
 		public void Add ( string action )
@@ -158,11 +158,11 @@ namespace	RennoTra.VocabularyData
 			ArrayList	_statitems= ( ArrayList ) this.Dictionary [ statitem.Action ];
 			_statitems.Add ( statitem );
 			// Only aggregate items feed the running totals, and only their int values; other value
-			// types are stored but not summed. Key is action plus value name with no separator, so
-			// "ab"+"c" and "a"+"bc" share one total.
+			// types are stored but not summed. Key is action and value name with a NUL between, so
+			// "ab"+"c" and "a"+"bc" keep totals of their own.
 			if ( statitem.isAggregate )
 			{	foreach ( DictionaryEntry _value in statitem.Values )
-				{	string _sum= statitem.Action + _value.Key.ToString();
+				{	string _sum= statitem.Action + "\0" + _value.Key.ToString();
 					if ( _value.Value is int )
 					{	if ( !this.m_Sums.Contains ( _sum ) )
 						{	this.m_Sums.Add ( _sum, _value.Value );
@@ -178,10 +178,9 @@ namespace	RennoTra.VocabularyData
 		public void Remove ( string action )
 		{	this.Dictionary.Remove ( action );
 			// Keys are copied first because removing from the Hashtable while enumerating it would
-			// throw. Prefix matching also drops totals of any other action whose name starts with
-			// this one.
+			// throw. The prefix takes the NUL after the action, so other actions keep their totals.
 			foreach ( object _key in new ArrayList ( this.m_Sums.Keys ) )
-			{	if ( _key.ToString().StartsWith ( action, StringComparison.Ordinal ) )
+			{	if ( _key.ToString().StartsWith ( action + "\0", StringComparison.Ordinal ) )
 				{	this.m_Sums.Remove ( _key );	// remove summary
 				}
 			}
@@ -191,7 +190,8 @@ namespace	RennoTra.VocabularyData
 		{	if ( statitem == null )
 			{	return;
 			}
-			if ( !this.Dictionary.Contains ( statitem.Action ) )
+			if ( !this.Dictionary.Contains ( statitem.Action ) ||
+			     !((ArrayList)this.Dictionary [ statitem.Action ]).Contains ( statitem ) )
 			{	return;
 			}
 			((ArrayList)this.Dictionary [ statitem.Action ]).Remove ( statitem );
@@ -199,7 +199,7 @@ namespace	RennoTra.VocabularyData
 			// remain at 0.
 			if ( statitem.isAggregate )
 			{	foreach ( DictionaryEntry _value in statitem.Values )
-				{	string _sum= statitem.Action + _value.Key.ToString();
+				{	string _sum= statitem.Action + "\0" + _value.Key.ToString();
 					if ( _value.Value is int && 
 					     this.m_Sums.Contains ( _sum ) )
 					{	this.m_Sums [ _sum ]= (int) this.m_Sums [ _sum ] - (int) _value.Value;	// cut summary
@@ -291,7 +291,9 @@ namespace	RennoTra.VocabularyData
 				return ((Hashtable)this.Dictionary [ lang.Name.ToUpper() + ":" + direction.ToString() ]) [ word.ToLower() ] as StatItems;
 			}
 			set
-			{	this.Add ( lang, direction, word );
+			{	if ( this.Add ( lang, direction, word ) == null )
+				{	return;
+				}
 				((Hashtable)this.Dictionary [ lang.Name.ToUpper() + ":" + direction.ToString() ]) [ word.ToLower() ]= value;
 			}
 		}
@@ -592,9 +594,12 @@ namespace	RennoTra.VocabularyData
 			{	foreach ( XmlNode _statitem in _statitems.ChildNodes )
 				{	StatItem _stitem= new StatItem ( _statitems.Attributes.GetNamedItem ( "Action" ).Value,
 					                                 Convert.ToBoolean ( _statitem.Attributes.GetNamedItem ( "isAggregate" ).Value ) );
+					// A value that is no int was stored from another type and is kept as its text.
 					foreach ( XmlNode _value in _statitem.SelectNodes ( "Value" ) )
-					{	_stitem.Values.Add ( _value.Attributes.GetNamedItem ( "Name" ).Value,
-					                         Convert.ToInt32 ( _value.Attributes.GetNamedItem ( "Data" ).Value ) );
+					{	string _data= _value.Attributes.GetNamedItem ( "Data" ).Value;
+						int _int;
+						_stitem.Values.Add ( _value.Attributes.GetNamedItem ( "Name" ).Value,
+						                     int.TryParse ( _data, out _int ) ? (object) _int : _data );
 					}
 					// Children are nested StatItems elements written by AddStatItems for items
 					// with children.

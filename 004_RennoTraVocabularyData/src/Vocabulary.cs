@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Xml;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace RennoTra.VocabularyData
@@ -223,10 +225,11 @@ namespace RennoTra.VocabularyData
 			try
 			{
 				mModified = false;
-				Stream stream = File.Open(mFile, FileMode.Create, FileAccess.ReadWrite);
-				BinaryFormatter formatter = new BinaryFormatter();
-				formatter.Serialize(stream, this);
-				stream.Close();
+				using (Stream stream = File.Open(mFile, FileMode.Create, FileAccess.ReadWrite))
+				{
+					BinaryFormatter formatter = new BinaryFormatter();
+					formatter.Serialize(stream, this);
+				}
 				return true;
 			}
 			catch
@@ -257,10 +260,13 @@ namespace RennoTra.VocabularyData
 		{
 			try
 			{
-				Stream stream = File.Open(file, FileMode.Open, FileAccess.Read);
-				BinaryFormatter formatter = new BinaryFormatter();
-				Vocabulary obj	= (Vocabulary) formatter.Deserialize(stream);
-				stream.Close();
+				Vocabulary obj;
+				using (Stream stream = File.Open(file, FileMode.Open, FileAccess.Read))
+				{
+					BinaryFormatter formatter = new BinaryFormatter();
+					formatter.Binder = new VocabularyBinder();
+					obj	= (Vocabulary) formatter.Deserialize(stream);
+				}
 				if (obj != null)
 					obj.FileName = file;
 				return obj;
@@ -268,6 +274,25 @@ namespace RennoTra.VocabularyData
 			catch
 			{
 				return null;
+			}
+		}
+
+		/// <summary>
+		/// Binds only the types a saved vocabulary is made of, so a file can't have the formatter
+		/// build an object of any other type.
+		/// </summary>
+		private sealed class VocabularyBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = typeof(Vocabulary).Assembly.GetType(typeName);
+				if (type == null && typeName == typeof(ArrayList).FullName)
+					type = typeof(ArrayList);
+				if (type == null && typeName == typeof(FontStyle).FullName)
+					type = typeof(FontStyle);
+				if (type == null)
+					throw new SerializationException(typeName);
+				return type;
 			}
 		}
 		#endregion
@@ -344,6 +369,7 @@ namespace RennoTra.VocabularyData
 					{
 						nTrans	= nCard.AppendChild(doc.CreateNode(XmlNodeType.Element, "Translation", ""));
 						nTrans.Attributes.Append(doc.CreateAttribute("Text")).Value				= trans.Text;
+						nTrans.Attributes.Append(doc.CreateAttribute("Transcription")).Value	= trans.Transcription;
 						if (trans.Article != null)
 							nTrans.Attributes.Append(doc.CreateAttribute("Article")).Value		= trans.Article.Name;
 						if (trans.GrammaticalTerm != null)
@@ -473,6 +499,9 @@ namespace RennoTra.VocabularyData
 							XmlAttribute attTerm	= nTrans[k].Attributes["GrammaticalTerm"];
 							if (attTerm != null)
 								trans.GrammaticalTerm	= voc.Grammar[attTerm.Value];
+							XmlAttribute attTranscription	= nTrans[k].Attributes["Transcription"];
+							if (attTranscription != null)
+								trans.Transcription	= attTranscription.Value;
 							XmlNodeList nPhrases	= nTrans[k].SelectNodes("Phrase");
 							if (nPhrases.Count > 0)
 								trans.Phrases = new Phrases();

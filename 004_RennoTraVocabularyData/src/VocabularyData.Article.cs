@@ -77,10 +77,10 @@ namespace RennoTra.VocabularyData
 			if ( obj is Article )
 			{
 				Article article = ( Article )obj;
-				// Throws if either Name or Description is null, since the default and one-argument
-				// constructors leave Description unset.
-				if ( m_Name.Equals( article.m_Name ) &&
-					m_Description.Equals( article.m_Description ) )
+				// string.Equals, since the default and one-argument constructors leave Description
+				// unset.
+				if ( string.Equals( m_Name, article.m_Name ) &&
+					string.Equals( m_Description, article.m_Description ) )
 				{
 					return true;
 				}

@@ -362,8 +362,8 @@ namespace RennoTra.VocabularyData
 		}
 
 		/// <summary>
-		/// Mirrors the edit, then re-sorts the changed card, because its word may have changed its
-		/// position.
+		/// Mirrors the edit (without synchronizing, copies it from the card's clone), then re-sorts
+		/// the changed card, because its word may have changed its position.
 		/// </summary>
 		public int Update( int index, Card card )
 		{
@@ -373,6 +373,10 @@ namespace RennoTra.VocabularyData
 				if ( toSynchronize )
 				{
 					SynchronizeOnUpdate( index, card );
+				}
+				else
+				{
+					clone.Synchronize( card );
 				}
 				List.Remove( clone );
 				index = BinarySearch( clone );
@@ -507,9 +511,10 @@ namespace RennoTra.VocabularyData
 			for ( int i = index; i < Count; i++ )
 			{
 				// Builds a string made of the prefix plus the card's own tail, so it compares
-				// equal only while the card's word starts with the prefix; this ends the run of
-				// matches. Substring throws if a word is shorter than the prefix.
-				if ( this[i].CompareTo( Word + this[i].Word.Substring( Word.Length ) ) != 0 )
+				// equal only while the card's word starts with the prefix; this, or a word shorter
+				// than the prefix, ends the run of matches.
+				if ( this[i].Word.Length < Word.Length ||
+					this[i].CompareTo( Word + this[i].Word.Substring( Word.Length ) ) != 0 )
 				{
 					break;
 				}
@@ -555,7 +560,8 @@ namespace RennoTra.VocabularyData
 			}
 			for ( int i = index; i < Count; i++ )
 			{
-				if ( this[i].CompareTo( Word + this[i].Word.Substring( Word.Length ) ) != 0 )
+				if ( this[i].Word.Length < Word.Length ||
+					this[i].CompareTo( Word + this[i].Word.Substring( Word.Length ) ) != 0 )
 				{
 					break;
 				}
@@ -796,7 +802,9 @@ namespace RennoTra.VocabularyData
 			{
 				Card ownerCard = new Card( direction, translation.Text );
 				int index = BinarySearch( ownerCard );
-				if ( ( index >= 0 ) && ( index < Count ) )
+				// BinarySearch gives the insertion point when there is no such card, so only an
+				// exact match is the mirror.
+				if ( ( index >= 0 ) && ( index < Count ) && ( ownerCard.CompareTo( this[index] ) == 0 ) )
 				{
 					ownerCard = this[index];
 					// A mirror that would lose its last translation is removed entirely rather

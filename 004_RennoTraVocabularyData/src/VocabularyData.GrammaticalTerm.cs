@@ -77,10 +77,9 @@ namespace RennoTra.VocabularyData
 			if ( obj is GrammaticalTerm )
 			{
 				GrammaticalTerm g = ( GrammaticalTerm )obj;
-				// Throws if Name or Description is null, since the shorter constructors leave them
-				// unset.
-				if ( m_Name.Equals( g.m_Name ) &&
-					m_Description.Equals( g.m_Description ) )
+				// string.Equals, since the shorter constructors leave Name or Description unset.
+				if ( string.Equals( m_Name, g.m_Name ) &&
+					string.Equals( m_Description, g.m_Description ) )
 				{
 					return true;
 				}

@@ -204,7 +204,9 @@ namespace RennoTra.VocabularyData
 
         public object Clone()
         {
-            Language l = new Language( Name, m_Keyboard, Font, m_RightToLeft );
+            Font font = Font;
+            Language l = new Language( Name, m_Keyboard, font, m_RightToLeft );
+            font.Dispose();
             // The card collection is shared, not copied.
             l.Cards = this.Cards;
             l.HashCode = GetHashCode();

@@ -331,8 +331,7 @@ namespace RennoTra.VocabularyEditor
           }
         }
       }
-      // The vocabulary is marked modified only after a user move or add. Auto Create alone does
-      // not set the flag, although the portion is still rewritten.
+      // The vocabulary is marked modified only after a user move or add, or Auto Create.
       if (m_Modified)
       {
         m_Inst.ActiveVocabulary.Modified = true;
@@ -1041,6 +1040,8 @@ namespace RennoTra.VocabularyEditor
         iHgt = lsv.SelectedItems.Count * lsv.GetItemRect(0).Height;
       }
       lstImage.ImageSize = new Size(iWdt, iHgt);
+      if (imgListDrag.Imagelist != null)
+        imgListDrag.Imagelist.Dispose();
       imgListDrag.Imagelist = lstImage;
 
       Bitmap myBitmap = new Bitmap(lstImage.ImageSize.Width, lstImage.ImageSize.Height);
@@ -1112,6 +1113,7 @@ namespace RennoTra.VocabularyEditor
         }
       }
 
+      myGraphics.Dispose();
       // Black is used as the transparent colour of the image.
       lstImage.Images.Add(myBitmap, Color.Black);
     }
@@ -1268,6 +1270,7 @@ namespace RennoTra.VocabularyEditor
       m_Cards = m_Inst.ActiveLanguage.Cards.GetCards(TranslationDirections.Direct);
       LoadCards();
       LoadPortion();
+      m_Modified = true;
     }
 
     private void lsvCards_DoubleClick(object sender, System.EventArgs e)

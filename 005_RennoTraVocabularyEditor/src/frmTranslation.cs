@@ -805,7 +805,9 @@ namespace RennoTra.VocabularyEditor
 			}
 
 			m_Transl.Text=txtTranslation.Text;
-			m_Transl.Transcription = txtTranscr.Text;
+			// The transcription box is loaded only in the add-in-to-host direction.
+			if (m_Direction == TranslationDirections.Inverse)
+				m_Transl.Transcription = txtTranscr.Text;
 
 			if (cmbArticle.SelectedIndex<=0)
 				m_Transl.Article=null;

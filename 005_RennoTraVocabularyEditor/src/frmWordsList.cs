@@ -430,9 +430,10 @@ namespace RennoTra.VocabularyEditor
 				else {
 					// In Both mode the list also holds cards for the translations of other cards,
 					// so adding one card can change more than one row. The whole list is rebuilt
-					// rather than one row inserted.
+					// rather than one row inserted, and its memorized cards counted again.
 					lsvCards.BeginUpdate();
 					lsvCards.Items.Clear();
+					m_Memorized	=	0;
 					
 					foreach(RennoTra.VocabularyData.Card item in m_Cards)
 						lsvCards.Items.Add(CreateListItem(item));
@@ -554,15 +555,19 @@ namespace RennoTra.VocabularyEditor
 				if (m_Cards[index].Equals(Vcard) == false)
 					m_Inst.ActiveVocabulary.Modified	= true;
 				
+				// The language's list holds both directions, so the card has a place of its own
+				// there. It is updated first, while the card still holds its old words for the
+				// mirrors to be found by.
+				if(m_Direction != DIRECTION_BOTH)
+					list.Update(list.GetCard(m_Cards[index]), Vcard);
+
 				// The card may sort to a new position, so the row moves to the index Update
 				// returns.
 				int newIndex = m_Cards.Update(index, Vcard);
 
 				if(m_Direction != DIRECTION_BOTH) {
-					// The language's list holds both directions, so the card has a place of its
-					// own there.
-					list.Update(list.GetCard(m_Cards[newIndex]), Vcard);
-
+					if(lsvCards.Items[index].StateImageIndex == 11)
+						m_Memorized--;
 					lsvCards.Items.RemoveAt(index);
 					lsvCards.Items.Insert(newIndex, CreateListItem(Vcard));
 				}
@@ -604,8 +609,12 @@ namespace RennoTra.VocabularyEditor
 			// missing from the list gives a negative index and is skipped.
 			foreach(RennoTra.VocabularyData.Card card in cards) {
 				int index = m_Cards.GetCard(card);
-				if(index >= 0)
+				if(index >= 0) {
+					// A memorized row is counted again when it is made anew.
+					if(lsvCards.Items[index].StateImageIndex == 11)
+						m_Memorized--;
 					lsvCards.Items[index] = CreateListItem(m_Cards[index]);
+				}
 
 				// update computed card
 				foreach(RennoTra.VocabularyData.Translation t in card.Translations) {
@@ -614,8 +623,11 @@ namespace RennoTra.VocabularyEditor
 					else
 						index = m_Cards.GetCard(new RennoTra.VocabularyData.Card(TranslationDirections.Direct, t.Text));
 
-					if(index >= 0)
+					if(index >= 0) {
+						if(lsvCards.Items[index].StateImageIndex == 11)
+							m_Memorized--;
 						lsvCards.Items[index] = CreateListItem(m_Cards[index]);
+					}
 				}
 			}
             this.m_Inst.StatusBar.Panels[3].Text = "Memorized: " + m_Memorized;
@@ -908,7 +920,7 @@ namespace RennoTra.VocabularyEditor
 				this.addMenu.Enabled	=	true;
 				this.addButton.Enabled	=	true;
 				this.contextMenu.DependentMenuBarItem(addMenu).Enabled	=	true;
-				if(lang.Cards.Count > 0 && this.Visible) {
+				if(m_Cards.Count > 0 && this.Visible) {
 					lsvCards.Items[0].Focused	=	true;
 					lsvCards.Items[0].Selected	=	true;
 					this.updateMenu.Enabled	=	true;
@@ -1135,6 +1147,7 @@ namespace RennoTra.VocabularyEditor
 					m_Inst.RaiseMessage(new AddinMessage("SELECT_MAIN_WINDOW"));
 			}
 			frmEdit.ShowDialog();
+			frmEdit.Dispose();
 		}
 
 		private void ClearStatistics_Click(object sender, EventArgs e)
