@@ -146,18 +146,22 @@ namespace RennoTra.Tests
 		public void EditingACardChangesOnlyItAndItsMirrors()
 		{
 			StartEditor();
+			Cards[0].Translations[0].Transcription = "koshka-tr";
 			Select("cat");
 			UI.Dialogs(() => UI.Click(manager, "Edit", "Edit Card"),
 				form =>
 				{
 					UI.Find<TextBox>(form, "txtWord").Text = "kitty";
 					ListView translations = UI.Find<ListView>(form, "lsvTranslations");
+					translations.Items[0].Selected = true;
+					UI.Button(form, "Edit").PerformClick();
 					translations.Items[1].Selected = true;
 					UI.Button(form, "Delete").PerformClick();
 					UI.Button(form, "OK").PerformClick();
-				});
+				}, form => UI.Button(form, "OK").PerformClick());
 			Assert.Equal(new[] { "dog|1) sobaka|", "kitty|1) koshka|", "koshka|1) kitty|", "sobaka|1) dog|" }, Rows());
 			Assert.Equal(new[] { "D:dog", "D:kitty", "I:koshka", "I:sobaka" }, Sample.Words(Cards));
+			Assert.Equal("koshka-tr", Cards[1].Translations[0].Transcription);
 
 			Select("kitty");
 			UI.Dialogs(() => UI.Click(manager, "Edit", "Edit Card"), form => UI.Button(form, "Cancel").PerformClick());
@@ -235,6 +239,11 @@ namespace RennoTra.Tests
 			Assert.Equal("German", manager.ActiveLanguage.Name);
 			Assert.Equal(0, list.Items.Count);
 			Assert.False(menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "&Add Card").Enabled == false);
+			// A language with cards, but none in the direction shown, shows an empty list.
+			manager.ActiveLanguage.Cards.Add(new Card(TranslationDirections.Direct, "Hund"));
+			menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Inverse Translation").PerformClick();
+			Application.DoEvents();
+			Assert.Equal(0, list.Items.Count);
 		}
 
 		[Fact]

@@ -288,6 +288,11 @@ namespace RennoTra.Tests
 			Assert.Equal(new[] { "Create Portion", "-", "&Open Manager", "-", "&Options...", "-", "E&xit" }, tray.MenuItems.Cast<MenuItem>().Select(m => m.Text));
 			Assert.True(((NotifyIconEx)Private(manager, "mNIcon")).Visible);
 			Assert.True(((System.Timers.Timer)Private(manager, "timer")).Enabled);
+			// An add-in's own tray item, a MenuItem, leaves the menu again.
+			AddinControl own = new AddinControl(AddinControlPlace.TrayMenu, AddinControlStyle.MenuItemWithShortCut, new MenuItem("Own"));
+			manager.AddControl(own);
+			manager.RemoveControl(own);
+			Assert.Equal(7, tray.MenuItems.Count);
 
 			tray.MenuItems[2].PerformClick();
 			Application.DoEvents();

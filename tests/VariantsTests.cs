@@ -178,6 +178,16 @@ namespace RennoTra.Tests
 			Assert.Contains("Test Direction: Inverse", log.Controls.OfType<RichTextBox>().Single().Text);
 			manager.RaiseMessage(new AddinMessage("HideMainForm"));
 			Assert.Equal("No", manager.Config.GetSettingValue(Addin("Variants"), "ShowStatistics", ""));
+
+			// A practice built as a window of its own, then embedded, gets its log's check too.
+			using (Form single = (Form)Activator.CreateInstance(practice.GetType(), new object[] { false }))
+			{
+				practice.GetType().GetMethod("PreProcessMessage", new[] { typeof(AddinMessage) }).Invoke(single, new object[] { new AddinMessage("SHOW_AS_EMBEDED_FORM") });
+				manager.AddControl(new AddinControl(AddinControlPlace.MainMenu_Window, AddinControlStyle.MenuItem, single));
+				single.Show();
+				Assert.True(UI.Item(manager, "View", "Statistics Log").Visible);
+				single.Hide();
+			}
 		}
 
 		[Fact]

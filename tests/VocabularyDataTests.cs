@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using RennoTra.VocabularyData;
 using Xunit;
 
@@ -54,6 +56,7 @@ namespace RennoTra.Tests
 			Vocabulary voc = Sample.Vocabulary();
 			Language lang = voc.Languages[0];
 			lang.Cards.Portion.Add(lang.Cards[lang.Cards.GetCard("dog", TranslationDirections.Direct)]);
+			lang.Cards[0].Translations[1].Transcription = "kot-tr";
 			voc.Modified = true;
 			Assert.True(voc.SaveXml(Path.Combine(dir, "v.xml")));
 			Assert.False(voc.Modified);
@@ -71,6 +74,7 @@ namespace RennoTra.Tests
 				Assert.Same(back.Grammar["n"], koshka.GrammaticalTerm);
 				Assert.Equal("chernaya koshka", koshka.Phrases[0].Translation);
 				Assert.Equal("kat", cards[cards.GetCard("kot", TranslationDirections.Inverse)].Translations[0].Transcription);
+				Assert.Equal("kot-tr", cards[0].Translations[1].Transcription);
 				Assert.Equal(new[] { "D:dog" }, Sample.Words(back.Languages[0].Cards.Portion));
 			}
 		}
@@ -84,6 +88,21 @@ namespace RennoTra.Tests
 			Assert.Null(Vocabulary.LoadXml(Path.Combine(dir, "broken.xml")));
 			Assert.Null(Vocabulary.LoadBinary(Path.Combine(dir, "none.mpv")));
 			Assert.Null(Vocabulary.LoadBinary(Path.Combine(dir, "broken.mpv")));
+
+			// A binary file of another type is refused before any object of that type is made.
+			using (Stream stream = File.Create(Path.Combine(dir, "other.mpv")))
+				new BinaryFormatter().Serialize(stream, new Other());
+			Assert.Null(Vocabulary.LoadBinary(Path.Combine(dir, "other.mpv")));
+			Assert.False(Other.Made);
+		}
+
+		[Serializable]
+		private class Other : ISerializable
+		{
+			public static bool Made;
+			public Other() { }
+			protected Other(SerializationInfo info, StreamingContext context) { Made = true; }
+			public void GetObjectData(SerializationInfo info, StreamingContext context) { }
 		}
 
 		[Fact]
@@ -117,8 +136,17 @@ namespace RennoTra.Tests
 			cards.Add(inverse);
 			Assert.Equal(new[] { "sobaka", "pyos" }, Array.ConvertAll(new[] { 0, 1 }, i => cards[cards.GetCard("dog", TranslationDirections.Direct)].Translations[i].Text));
 
+			// A translation with no card of its own leaves the card where that one would stand.
+			cards[cards.GetCard("dog", TranslationDirections.Direct)].Translations.Add(new Translation("kit"));
 			cards.Remove(cards[cards.GetCard("dog", TranslationDirections.Direct)]);
 			Assert.Equal(new[] { "D:kitten", "I:koshka" }, Sample.Words(cards));
+
+			// A list that does not synchronize, as the editor's one-direction list, still takes the edit.
+			Cards inverseCards = cards.GetCards(TranslationDirections.Inverse);
+			Card renamed = (Card)inverseCards[0].Clone();
+			renamed.Word = "kot";
+			inverseCards.Update(0, renamed);
+			Assert.Equal("kot", cards[1].Word);
 		}
 
 		[Fact]
@@ -138,6 +166,8 @@ namespace RennoTra.Tests
 			Assert.Equal(-1, cards.GetCard(new Card(TranslationDirections.Direct, "cow")));
 			Assert.Equal(1, cards.GetCard(new Card(TranslationDirections.Direct, "dog")));
 			Assert.Equal(new[] { "I:koshka", "I:kot" }, Sample.Words(cards.GetCards("ko", TranslationDirections.Inverse)));
+			Assert.Equal(new[] { "I:koshka" }, Sample.Words(cards.GetCards("kosh", TranslationDirections.Inverse)));
+			Assert.Equal(new[] { "I:koshka" }, Sample.Words(cards.GetCards("kosh")));
 			Assert.Equal(new[] { "D:cat", "D:dog" }, Sample.Words(cards.GetCards(TranslationDirections.Direct)));
 			Assert.Equal(3, cards.GetCards(TranslationDirections.Inverse).Count);
 		}
@@ -219,12 +249,14 @@ namespace RennoTra.Tests
 			items.Add(new StatItem("Test", true, "Right", 3));
 			items.Add(new StatItem("Test", false, "Right", 10));
 			items.Add(new StatItem("Test", true, "Note", "text"));
+			items.Add(new StatItem("Testing", true, "Right", 7));
 			Assert.Equal(5, items.Sum("Test", "Right"));
 			items.Remove(first);
 			Assert.Equal(3, items.Sum("Test", "Right"));
 			items.Remove("Test");
 			Assert.False(items.Contains("Test"));
 			Assert.Equal(0, items.Sum("Test", "Right"));
+			Assert.Equal(7, items.Sum("Testing", "Right"));
 		}
 
 		[Fact]
@@ -235,6 +267,7 @@ namespace RennoTra.Tests
 			{
 				Statistics stat = new Statistics();
 				StatItem item = new StatItem("Testing", true, "Bonus", 4);
+				item.Values.Add("Note", "text");
 				item.ChildStatItems = new StatItems();
 				item.ChildStatItems.Add(new StatItem("Answer", true, "Right", 1));
 				stat.Add(lang, TranslationDirections.Inverse, "Koshka").Add(item);
@@ -246,6 +279,7 @@ namespace RennoTra.Tests
 				Assert.True(back.LoadStatistics(place));
 				StatItems loaded = back[lang, TranslationDirections.Inverse, "KOSHKA"];
 				Assert.Equal(4, loaded.Sum("Testing", "Bonus"));
+				Assert.Equal("text", loaded["Testing"][0].Values["Note"]);
 				Assert.Equal(1, loaded["Testing"][0].ChildStatItems.Sum("Answer", "Right"));
 				Assert.Null(back[lang, TranslationDirections.Direct, "koshka"]);
 			}
@@ -323,6 +357,11 @@ namespace RennoTra.Tests
 			Assert.True(cat.Translations.Synchronize(trs));
 			Assert.Equal(1, cat.Translations.Count);
 			Assert.Equal(new[] { "chyornaya koshka", "korm" }, Array.ConvertAll(new[] { 0, 1 }, i => cat.Translations[0].Phrases[i].Translation));
+
+			Article named = new Article("an");
+			Assert.False(named.Synchronize((Article)named.Clone()));
+			GrammaticalTerm term = new GrammaticalTerm("adj");
+			Assert.False(term.Synchronize((GrammaticalTerm)term.Clone()));
 
 			Phrases phrases = (Phrases)cat.Translations[0].Phrases.Clone();
 			phrases.RemoveAt(0);
