@@ -401,6 +401,7 @@ namespace RennoTra.Variants
 			// mode, GetTestVariants reports it instead.
 			if ((this.m_Portion.GetCards(TranslationDirections.Direct).Count == 0) && (m_Config.GetSettingValue("PortionCreating", "AutomaticPortionCreate") != "ManualPortionCreate"))
 			{
+				ResetControls();
 				ShowPracticeSummary("You are Memorized all Cards for " + m_Inst.ActiveLanguage.Name + " language in this Vocabulary!", false);
 				this.btnCheck.Enabled = false;
 				this.btnSkip.Enabled = false;
