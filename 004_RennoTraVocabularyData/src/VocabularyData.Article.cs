@@ -77,8 +77,8 @@ namespace RennoTra.VocabularyData
 			if ( obj is Article )
 			{
 				Article article = ( Article )obj;
-				// string.Equals, since the default and one-argument constructors leave Description
-				// unset.
+				// Compared with string.Equals, as the default and one-argument constructors leave
+				// Description unset.
 				if ( string.Equals( m_Name, article.m_Name ) &&
 					string.Equals( m_Description, article.m_Description ) )
 				{

@@ -77,7 +77,8 @@ namespace RennoTra.VocabularyData
 			if ( obj is GrammaticalTerm )
 			{
 				GrammaticalTerm g = ( GrammaticalTerm )obj;
-				// string.Equals, since the shorter constructors leave Name or Description unset.
+				// Compared with string.Equals, as the shorter constructors leave Name or Description
+				// unset.
 				if ( string.Equals( m_Name, g.m_Name ) &&
 					string.Equals( m_Description, g.m_Description ) )
 				{
