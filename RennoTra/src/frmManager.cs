@@ -308,15 +308,13 @@ namespace RennoTra {
 			// value leaves di null, and the method returns without deleting anything.
 			FileInfo[] files = di.GetFiles();
 			try {
-				DateTime now = DateTime.Now;
-				now = now.AddDays(-DaysCount);
-				string Date = now.ToString("yyyyMMdd");
+				string cutoffDate = DateTime.Now.AddDays(-DaysCount).ToString("yyyyMMdd");
 				for(int i = 0; i < files.Length; i++) {
 					// Log file names are expected to begin with a yyyyMMdd date. An ordinal
 					// compare of eight-digit dates follows calendar order, and "<= 0" means a file
 					// dated on the cutoff day itself is also deleted. For example, with a
 					// DaysCount of 15, files from 15 or more days ago are removed.
-					if(files[i].Name.Substring(0,8).CompareTo(Date) <= 0) {
+					if(files[i].Name.Substring(0,8).CompareTo(cutoffDate) <= 0) {
 						// A name shorter than eight characters makes Substring throw. The catch
 						// below then shows the warning and ends the loop, so any remaining files
 						// are left in place.
@@ -551,13 +549,13 @@ namespace RennoTra {
 			for(int i=0; i < chkDirection.Length; i++) {
 				if(chkDirection[i].Checked) {
 					switch (i) {
-						case 0:
+						case DIRECTION_DIRECT:
 							SetParameter("DIRECTION","Direct");
 							break;
-						case 1:
+						case DIRECTION_INVERSE:
 							SetParameter("DIRECTION","Inverse");
 							break;
-						case 2:
+						case DIRECTION_BOTH:
 							SetParameter("DIRECTION","Both");
 							break;
 					}
@@ -1371,7 +1369,6 @@ namespace RennoTra {
 		/// earlier saved settings unreachable.
 		/// </summary>
 		private string GetTreeName(Control control) {
-			string treeName = string.Empty;
 			if(!(control is Form)) {
 				return GetTreeName(control.Parent) + "." + control.Name;
 			}
