@@ -6,7 +6,6 @@ using System.Resources;
 using RennoTra.VocabularyData;
 using RennoTra.AddinInterface;
 using RennoTra.Controls;
-using System.Collections.Generic;
 
 namespace RennoTra.VocabularyEditor
 {

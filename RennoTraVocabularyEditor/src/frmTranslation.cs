@@ -981,15 +981,6 @@ namespace RennoTra.VocabularyEditor
 		#region Manage Typing
 		private void txtTranslation_Enter(object sender, System.EventArgs e)
 		{
-			//
-			// Initialize configuration interface class instance
-			//
-			Configuration m_Config =AddinManager.MainInstance.Config;
-			//
-			// Initialize our Add-in Host-Add-in communication Interface class instance
-			//
-			IAddin m_Addin=AddinManager.AddinInstance;
-
 			// The current layout is saved even when auto-switching is off, so Leave always
 			// restores the layout that was active on entry.
 			m_DefLang = InputLanguage.CurrentInputLanguage;
@@ -1035,9 +1026,9 @@ namespace RennoTra.VocabularyEditor
 		{
 			// Replacing Text resets the caret, so its position is kept and moved past the inserted
 			// letter. Every button's text is one character, hence the + 1.
-			int temp = txtTranscr.SelectionStart;
+			int selectionStart = txtTranscr.SelectionStart;
 			txtTranscr.Text = txtTranscr.Text.Insert(txtTranscr.SelectionStart, e.Button.Text);
-			txtTranscr.SelectionStart = temp + 1;
+			txtTranscr.SelectionStart = selectionStart + 1;
 		}
 
 		#endregion

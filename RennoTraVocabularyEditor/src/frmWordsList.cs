@@ -1158,7 +1158,6 @@ namespace RennoTra.VocabularyEditor
 			if(MessageBox.Show("Are you sure you want to Clear Statistics?", "Confirm Action",
 				MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
 			{
-				RennoTra.VocabularyData.Cards list = m_Inst.ActiveLanguage.Cards;
 				ListViewItem current					=	lsvCards.FocusedItem;
 
 				// clear in local copy of cards list
