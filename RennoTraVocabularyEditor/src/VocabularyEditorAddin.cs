@@ -103,7 +103,7 @@ namespace RennoTra.VocabularyEditor
 
 		private void Show_Click(object sender, EventArgs e)
 		{
-			AddinMessage msg = new AddinMessage("SHOW_AS_SINGLE_FORM", (object)m_Form);
+			AddinMessage msg = new AddinMessage("SHOW_AS_SINGLE_FORM", m_Form);
 			msg.Addin = this;
 			AddinManager.MainInstance.RaiseMessage(msg);
 		}
