@@ -127,9 +127,9 @@ namespace RennoTra.VocabularyData
 
         public object Clone()
         {
-            Article l = new Article( Name, Description );
-            l.HashCode = this.GetHashCode();
-            return l;
+            Article clone = new Article( Name, Description );
+            clone.HashCode = this.GetHashCode();
+            return clone;
         }
 
         #endregion

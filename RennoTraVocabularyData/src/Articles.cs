@@ -195,14 +195,14 @@ namespace RennoTra.VocabularyData
 
         public object Clone()
         {
-            Articles l = new Articles();
+            Articles clone = new Articles();
             // Keep this list's identity so Synchronize accepts the clone later.
-            l.HashCode = GetHashCode();
+            clone.HashCode = GetHashCode();
             foreach ( Article item in this )
             {
-                l.List.Add( item.Clone() );
+                clone.List.Add( item.Clone() );
             }
-            return l;
+            return clone;
         }
 
         #endregion

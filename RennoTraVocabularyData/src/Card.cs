@@ -214,9 +214,9 @@ namespace RennoTra.VocabularyData
 
         public object Clone()
         {
-            Card l = new Card( Direction, Word, Transcription, (Translations)Translations.Clone() );
-            l.HashCode = this.GetHashCode();
-            return l;
+            Card clone = new Card( Direction, Word, Transcription, (Translations)Translations.Clone() );
+            clone.HashCode = this.GetHashCode();
+            return clone;
         }
 
         #endregion

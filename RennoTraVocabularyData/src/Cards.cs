@@ -174,11 +174,10 @@ namespace RennoTra.VocabularyData
 		/// </summary>
 		public Cards RestorePortion( Language lang, Cards portion, Statistics stat, int count, int score )
 		{
-			Cards portion_clone = portion;
-			int portion_count = portion_clone.GetCards( TranslationDirections.Direct ).Count;
+			int portion_count = portion.GetCards( TranslationDirections.Direct ).Count;
 			if ( portion_count >= count )
 			{
-				return portion_clone;
+				return portion;
 			}
 
 			Random random = new Random( DateTime.Now.Millisecond );
@@ -201,19 +200,19 @@ namespace RennoTra.VocabularyData
 					item = stat[lang, card];
 					if ( item == null )
 					{
-						if ( portion_clone.GetCard( card ) < 0 )
+						if ( portion.GetCard( card ) < 0 )
 						{
-							portion_clone.Add( card );
+							portion.Add( card );
 							portion_count++;
 							foreach ( Translation translation in card.Translations )
 							{
 								available = new Card( TranslationDirections.Inverse, translation.Text );
-								if ( portion_clone.GetCard( available ) < 0 )
+								if ( portion.GetCard( available ) < 0 )
 								{
 									available_index = GetCard( available );
 									if ( available_index >= 0 )
 									{
-										portion_clone.Add( this[available_index] );
+										portion.Add( this[available_index] );
 									}
 								}
 							}
@@ -224,19 +223,19 @@ namespace RennoTra.VocabularyData
 					{
 						if ( item.Sum( "Testing", "Bonus" ) - item.Sum( "Testing", "Penalty" ) < score )
 						{
-							if ( portion_clone.GetCard( card ) < 0 )
+							if ( portion.GetCard( card ) < 0 )
 							{
-								portion_clone.Add( card );
+								portion.Add( card );
 								portion_count++;
 								foreach ( Translation translation in card.Translations )
 								{
 									available = new Card( TranslationDirections.Inverse, translation.Text );
-									if ( portion_clone.GetCard( available ) < 0 )
+									if ( portion.GetCard( available ) < 0 )
 									{
 										available_index = GetCard( available );
 										if ( available_index >= 0 )
 										{
-											portion_clone.Add( this[available_index] );
+											portion.Add( this[available_index] );
 										}
 									}
 								}
@@ -260,7 +259,7 @@ namespace RennoTra.VocabularyData
 				}
 			}
 			
-			return portion_clone;
+			return portion;
 		}
 
 		#endregion

@@ -195,14 +195,14 @@ namespace RennoTra.VocabularyData
 
         public object Clone()
         {
-            Grammar l = new Grammar();
+            Grammar clone = new Grammar();
             // Keep this list's identity so Synchronize accepts the clone later.
-            l.HashCode = GetHashCode();
+            clone.HashCode = GetHashCode();
             foreach ( GrammaticalTerm item in this )
             {
-                l.List.Add( item.Clone() );
+                clone.List.Add( item.Clone() );
             }
-            return l;
+            return clone;
         }
 
         #endregion

@@ -126,9 +126,9 @@ namespace RennoTra.VocabularyData
 
         public object Clone()
         {
-            GrammaticalTerm l = new GrammaticalTerm( Name, Description );
-            l.HashCode = GetHashCode();
-            return l;
+            GrammaticalTerm clone = new GrammaticalTerm( Name, Description );
+            clone.HashCode = GetHashCode();
+            return clone;
         }
 
         #endregion

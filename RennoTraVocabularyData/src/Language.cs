@@ -205,12 +205,12 @@ namespace RennoTra.VocabularyData
         public object Clone()
         {
             Font font = Font;
-            Language l = new Language( Name, m_Keyboard, font, m_RightToLeft );
+            Language clone = new Language( Name, m_Keyboard, font, m_RightToLeft );
             font.Dispose();
             // The card collection is shared, not copied.
-            l.Cards = this.Cards;
-            l.HashCode = GetHashCode();
-            return l;
+            clone.Cards = this.Cards;
+            clone.HashCode = GetHashCode();
+            return clone;
         }
 
         #endregion

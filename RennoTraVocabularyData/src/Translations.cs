@@ -88,7 +88,7 @@ namespace RennoTra.VocabularyData
 		{
 			if (GetHashCode() != clone.GetHashCode())
 				return false;
-			bool pass = false;
+			bool changed = false;
 			int pos;
 			foreach(Translation clTr in clone)
 			{
@@ -96,21 +96,21 @@ namespace RennoTra.VocabularyData
 				if (pos < 0)
 				{
 					Add(clTr);
-					pass = true;
+					changed = true;
 				}
 				else if (this[pos].Synchronize(clTr))
-					pass = true;
+					changed = true;
 			}
 			for (int i = 0; i < Count; i ++)
 			{
 				if (!clone.Contains(this[i]))
 				{
 					RemoveAt(i);
-					pass = true;
+					changed = true;
 					i--;
 				}
 			}
-			return pass;
+			return changed;
 		}
 
 		#endregion
