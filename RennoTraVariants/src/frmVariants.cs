@@ -503,9 +503,7 @@ namespace RennoTra.Variants
 			// The seed is the millisecond 0–999, so Randoms made in the same millisecond repeat.
 			System.Random rand = new System.Random(System.DateTime.Now.Millisecond);
 
-			string testingDirection = string.Empty;
-
-			testingDirection = (string)m_Inst.GetParameter("DIRECTION", "Both");
+			string testingDirection = (string)m_Inst.GetParameter("DIRECTION", "Both");
 
 			switch (testingDirection)
 			{
@@ -1899,15 +1897,15 @@ namespace RennoTra.Variants
 		/// </summary>
 		private void btnMemorize_Click(object sender, System.EventArgs e)
 		{
-			Card mCard = m_PTest[(int)this.lblWord.Tag];
-			Language mLang = m_Inst.ActiveLanguage;
+			Card memCard = m_PTest[(int)this.lblWord.Tag];
+			Language usedLanguage = m_Inst.ActiveLanguage;
 
-			if (mCard.Direction == TranslationDirections.Inverse)
+			if (memCard.Direction == TranslationDirections.Inverse)
 			{
-				this.m_Stat.Add(mLang, mCard).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
-				foreach (Translation tr in mCard.Translations)
+				this.m_Stat.Add(usedLanguage, memCard).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
+				foreach (Translation tr in memCard.Translations)
 				{
-					this.m_Stat.Add(mLang, TranslationDirections.Direct, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
+					this.m_Stat.Add(usedLanguage, TranslationDirections.Direct, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
 
 					int pos = this.m_Cards.Portion.GetCard(new Card(TranslationDirections.Direct, tr.Text));
 					if (pos >= 0)
@@ -1916,10 +1914,10 @@ namespace RennoTra.Variants
 			}
 			else
 			{
-				this.m_Stat.Add(mLang, mCard).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
-				foreach (Translation tr in mCard.Translations)
+				this.m_Stat.Add(usedLanguage, memCard).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
+				foreach (Translation tr in memCard.Translations)
 				{
-					this.m_Stat.Add(mLang, TranslationDirections.Inverse, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
+					this.m_Stat.Add(usedLanguage, TranslationDirections.Inverse, tr.Text).Add(new StatItem("Testing", true, "Bonus", this.m_PassPoints));
 
 					int pos = this.m_Cards.Portion.GetCard(new Card(TranslationDirections.Inverse, tr.Text));
 					if (pos >= 0)
@@ -1927,7 +1925,7 @@ namespace RennoTra.Variants
 				}
 			}
 
-			this.m_Cards.Portion.Remove(mCard);
+			this.m_Cards.Portion.Remove(memCard);
 
 			this.stLog.MemorizedVariants += 1;
 			this.stLog.ProcessedVariants += 1;
@@ -1937,12 +1935,12 @@ namespace RennoTra.Variants
 			stLog.AddTextLog("\n");
 			this.m_StItemChild.ChildStatItems.Add(new StatItem("Memorized"));
 
-			// mCard was taken before this call replaces m_PTest.
+			// memCard was taken before this call replaces m_PTest.
 			GetTestVariants();
 
-			Cards sCards = new Cards(false);
-			sCards.Add(mCard);
-			this.m_Inst.RaiseMessage(new AddinMessage("UpdateCardsInfo", sCards));
+			Cards memCards = new Cards(false);
+			memCards.Add(memCard);
+			this.m_Inst.RaiseMessage(new AddinMessage("UpdateCardsInfo", memCards));
 			
 		}
 
