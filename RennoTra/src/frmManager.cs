@@ -493,17 +493,17 @@ namespace RennoTra {
 			}
 
 			CommandBarItem cmd;
-			foreach(Language l1 in langs) {
-				cmd = new CommandBarItem(l1.Name);
+			foreach(Language language in langs) {
+				cmd = new CommandBarItem(language.Name);
 				cmd.RadioCheck = true;
 				cmd.Click += new EventHandler(LanguageChange_Click);
-				if(l1==lang) {
+				if(language==lang) {
 					cmd.Checked = true;
 					isSelect = true;
 				}
 				// IndexOf places each item by the language's position in the collection, which
 				// keeps the slot matching the language index used by LanguageChange_Click.
-				chkLangs[langs.IndexOf(l1)+1] = cmd;
+				chkLangs[langs.IndexOf(language)+1] = cmd;
 				this.viewMenu.Items.Add(cmd);
 			}
 			// When the current language is not in the new vocabulary, the first language is
@@ -741,12 +741,12 @@ namespace RennoTra {
 				case AddinControlPlace.MainMenu_Window:
 					// The add-in's window is embedded as a borderless child that fills the client
 					// area. BringToFront puts it above the forms embedded earlier.
-					Form f1 = (Form)control.RefControl;
-					f1.TopLevel = false;
-					f1.FormBorderStyle = FormBorderStyle.None; 
-					f1.Dock = DockStyle.Fill;
-					this.Controls.Add(f1);
-					f1.BringToFront();
+					Form form = (Form)control.RefControl;
+					form.TopLevel = false;
+					form.FormBorderStyle = FormBorderStyle.None; 
+					form.Dock = DockStyle.Fill;
+					this.Controls.Add(form);
+					form.BringToFront();
 					break;
 				case AddinControlPlace.AddinsToolbar:
 					if(control.RefControl != null) {

@@ -1449,17 +1449,17 @@ namespace RennoTra.Variants
 								stLog.AddTextLog(rb.Text, font, System.Drawing.Color.Red);
 								stLog.AddTextLog(" - ");
 
-								int points1 = 0;	//	for Double Panalty
+								int answerPoints = 0;	//	for Double Panalty
 
 								//	Backward borrowed cards
 								if (testingWordDirection != m_PTest[position].Direction)
 								{
-									// points1 is used only in the log line, next to the question
-									// card's points.
+									// answerPoints is used only in the log line, next to the
+									// question card's points.
 									if (this.m_DoublePenalty)
 									{
 										this.m_Stat.Add(usedLanguage, this.m_PTest[position]).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
-										points1 = this.m_Stat[usedLanguage, this.m_PTest[position]].Sum("Testing", "Bonus") -
+										answerPoints = this.m_Stat[usedLanguage, this.m_PTest[position]].Sum("Testing", "Bonus") -
 											this.m_Stat[usedLanguage, this.m_PTest[position]].Sum("Testing", "Penalty");
 									}
 
@@ -1488,7 +1488,7 @@ namespace RennoTra.Variants
 									if (this.m_DoublePenalty)
 									{
 										this.m_Stat.Add(usedLanguage, this.m_PTest[position]).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
-										points1 = this.m_Stat[usedLanguage, this.m_PTest[position]].Sum("Testing", "Bonus") -
+										answerPoints = this.m_Stat[usedLanguage, this.m_PTest[position]].Sum("Testing", "Bonus") -
 											this.m_Stat[usedLanguage, this.m_PTest[position]].Sum("Testing", "Penalty");
 
 										if (testingWordDirection == TranslationDirections.Direct)
@@ -1568,7 +1568,7 @@ namespace RennoTra.Variants
 								shiftPos = this.pnlVariants.Controls.IndexOf(rb);
 
 								if (this.m_DoublePenalty)
-									stLog.AddTextLog("  Card Points: " + points.ToString() + "  Answer Points: " + points1.ToString());
+									stLog.AddTextLog("  Card Points: " + points.ToString() + "  Answer Points: " + answerPoints.ToString());
 								else
 									stLog.AddTextLog("  Card Points: " + points.ToString());
 								stLog.AddTextLog("\n");
@@ -1668,7 +1668,7 @@ namespace RennoTra.Variants
 							if (this.m_DoublePenalty)
 							{
 								this.m_Stat.Add(usedLanguage, this.m_PTest[pos]).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
-								int points1 = this.m_Stat[usedLanguage, this.m_PTest[pos]].Sum("Testing", "Bonus") -
+								int answerPoints = this.m_Stat[usedLanguage, this.m_PTest[pos]].Sum("Testing", "Bonus") -
 									this.m_Stat[usedLanguage, this.m_PTest[pos]].Sum("Testing", "Penalty");
 							}
 
@@ -1699,7 +1699,7 @@ namespace RennoTra.Variants
 							if (this.m_DoublePenalty)
 							{
 								this.m_Stat.Add(usedLanguage, this.m_PTest[pos]).Add(new StatItem("Testing", true, "Penalty", this.m_Penalty));
-								int points1 = this.m_Stat[usedLanguage, this.m_PTest[pos]].Sum("Testing", "Bonus") -
+								int answerPoints = this.m_Stat[usedLanguage, this.m_PTest[pos]].Sum("Testing", "Bonus") -
 									this.m_Stat[usedLanguage, this.m_PTest[pos]].Sum("Testing", "Penalty");
 
 								if (testingWordDirection == TranslationDirections.Direct)

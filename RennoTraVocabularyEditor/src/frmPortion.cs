@@ -1062,8 +1062,8 @@ namespace RennoTra.VocabularyEditor
           cs.Add(m_Portion[lsvi.Index]);
 
 
-      Font fnt1 = cFont;
-      Font fnt2 = tFont;
+      Font wordFont = cFont;
+      Font translationFont = tFont;
 
       for (int i = 0; i < cs.Count; i++)
       {
@@ -1074,23 +1074,23 @@ namespace RennoTra.VocabularyEditor
 
         if (c.Direction == TranslationDirections.Direct)
         {
-          fnt1 = cFont;
-          fnt2 = tFont;
+          wordFont = cFont;
+          translationFont = tFont;
         }
         else
         {
-          fnt1 = tFont;
-          fnt2 = cFont;
+          wordFont = tFont;
+          translationFont = cFont;
         }
 
-        x += gDrawString(myGraphics, c.Word, fnt1, brush, x, y);
+        x += gDrawString(myGraphics, c.Word, wordFont, brush, x, y);
         x += gDrawString(myGraphics, " - ", lsv.Font, brush, x, y);
 
         int j = 1;
         foreach (Translation t in c.Translations)
         {
           x += gDrawString(myGraphics, j.ToString() + ") ", lsv.Font, brush, x, y);
-          x += gDrawString(myGraphics, t.Text, fnt2, brush, x, y);
+          x += gDrawString(myGraphics, t.Text, translationFont, brush, x, y);
           x += gDrawString(myGraphics, "  ", lsv.Font, brush, x, y);
           j++;
         }
